@@ -1,0 +1,14 @@
+namespace IxveTor.Data.Car.Settings
+{
+    /// <summary>
+    /// Explicit numeric modes for function outputs.
+    /// </summary>
+    public enum FxxMode
+    {
+        Disabled    = 0,
+        Standard    = 1,
+        CarLight    = 2,
+        ACC         = 3,
+        AUX         = 4
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Net;
+using System.IO;
+using System.Net.NetworkInformation;
+using System.Windows;
+using System.Diagnostics;
+
+namespace IxveTor.Update
+{
+	public class Software
+	{
+		private const string			fileURL							= @"ftp://downloads.example/software/current/SetupWizard.msi";
+		private const string			folderURL						= @"ftp://downloads.example/software/current/";
+		private const string			versionURL						= @"ftp://downloads.example/software/current/version";
+		private static readonly string	DownloadFolderPath				= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Sample Hobby CarSystem\Update";
+		private static readonly string	DownloadFilePath				= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Sample Hobby CarSystem\Update\SetupWizard.msi";
+
+		public static bool UpdateAvailable(string versionID)
+		{
+			string currentVersion;
+			try
+			{
+				FtpWebRequest request = (FtpWebRequest)WebRequest.Create(Software.versionURL);
+				request.Method = WebRequestMethods.Ftp.DownloadFile;
+
+				request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+
+				FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+				Stream responseStream   = response.GetResponseStream();
+				StreamReader reader     = new StreamReader(responseStream);
+				currentVersion          = reader.ReadToEnd();
+				reader.Close();
+				response.Close();
+			}
+			catch (Exception)
+			{
+				currentVersion = versionID;
+			}
+			return versionID != currentVersion;
+		}
+
+		public static bool DownloadCurrentVersion()
+		{
+			if (!Directory.Exists(DownloadFolderPath))
+			{
+				Directory.CreateDirectory(DownloadFolderPath);
+			}
+
+			if (File.Exists(DownloadFilePath))
+			{
+				File.Delete(DownloadFilePath);
+			}
+
+			FtpWebRequest request = (FtpWebRequest)WebRequest.Create(fileURL);
+			request.Credentials   = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+			request.Method        = WebRequestMethods.Ftp.DownloadFile;
+
+			
+			try
+			{
+				using (Stream responseStream = request.GetResponse().GetResponseStream())
+				using (Stream fileStream = File.Create(DownloadFilePath))
+				{
+					byte[] buffer = new byte[10240];
+					int read;
+					int total = 0;
+					while ((read = responseStream.Read(buffer, 0, buffer.Length)) > 0)
+					{
+						fileStream.Write(buffer, 0, read);
+						total += read;
+					}
+
+				}
+			}
+			catch
+			{
+				return false;
+			}
+			return true;
+		}
+
+		public static void StartUpdate()
+		{
+			Process.Start(DownloadFilePath);
+			Environment.Exit(0);
+		}
+
+	}
+}
