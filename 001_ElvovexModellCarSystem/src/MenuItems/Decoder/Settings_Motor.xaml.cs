@@ -4,14 +4,9 @@ using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using IxveTor.Controls.Dialogs;
-using IxveTor.Controls.Modifier;
-using IxveTor.Functions;
 using IxveTor.Data.Car.Settings;
 using IxveTor.Communication;
 using IxveTor.Data;
-using IxveTor.Controls.Tables;
-using MahApps.Metro.IconPacks;
-using CarSystem.UI.Dialogs;
 
 namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 {

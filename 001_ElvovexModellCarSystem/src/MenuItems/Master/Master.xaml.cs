@@ -7,15 +7,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using IxveTor.Controls.Dialogs;
-using IxveTor.Controls.Modifier;
-using IxveTor.Controls.Tables;
-using IxveTor.Data.Car.States;
-using IxveTor.Data.Car.States.Minimap;
-using IxveTor.Functions;
 using IxveTor;
 using IxveTor.Communication;
-using CarSystem.UI;
-using MahApps.Metro.IconPacks;
 using System.Collections.Generic;
 using System.Linq;
 

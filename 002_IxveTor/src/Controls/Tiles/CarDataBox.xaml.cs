@@ -2,7 +2,6 @@ using IxveTor.Data.Car;
 using MahApps.Metro.Controls;
 using System.Windows;
 using System.Windows.Controls;
-using IxveTor.Windows;
 using IxveTor.Controls.Buttons;
 
 namespace IxveTor.Controls.Tiles

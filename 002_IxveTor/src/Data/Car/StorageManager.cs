@@ -16,24 +16,24 @@ namespace IxveTor.Data.Car
         /// <summary>
         /// Basispfad
         /// </summary>
-        public static string RootFolder { get; }        = AppDataFolder + "\\Elvovex-Modell CarSystem";
+        public static string RootFolder { get; }        = AppDataFolder + Path.DirectorySeparatorChar + "Elvovex-Modell CarSystem";
         /// <summary>
         /// Weiterer Unterordner des Basispfades
         /// </summary>
-        public static string DataFolder { get; }        = RootFolder + "\\Data";
+        public static string DataFolder { get; }        = RootFolder + Path.DirectorySeparatorChar + "Data";
         /// <summary>
         /// Enthält die Autodaten
         /// </summary>
-        public static string CarFolder { get; }         = DataFolder + "\\Cars";
+        public static string CarFolder { get; }         = DataFolder + Path.DirectorySeparatorChar + "Cars";
         /// <summary>
         /// Enthält die Icons
         /// </summary>
-        public static string IconFolder { get; }        = DataFolder + "\\Icons";
+        public static string IconFolder { get; }        = DataFolder + Path.DirectorySeparatorChar + "Icons";
         /// <summary>
         /// Ordner der Autodaten
         /// [#] = Platzhalter für DCC Adresse des Autos
         /// </summary>
-        public static string CarDataFolder { get; }     = CarFolder + "\\[#]";
+        public static string CarDataFolder { get; }     = CarFolder + Path.DirectorySeparatorChar + "[#]";
 
         /// <summary>
         /// Loads all nine settings files in order and stops at the first one that yields null; the
@@ -149,7 +149,7 @@ namespace IxveTor.Data.Car
             int[] ints = new int[dirs.Length];
 
             for (int i = 0; i < dirs.Length; i++)
-                dirs[i] = dirs[i].Replace(CarFolder + "\\", "");
+                dirs[i] = dirs[i].Replace(CarFolder + Path.DirectorySeparatorChar, "");
 
             for (int i = 0; i < ints.Length; i++)
                 ints[i] = Convert.ToInt32(dirs[i].Trim(new char[] { '[', ']' }));
@@ -442,9 +442,9 @@ namespace IxveTor.Data.Car
 
         public static string GetSettingsFolderPath(int address)
         {
-            // Same address substitution as CarDataFolder, with a trailing backslash added for
+            // Same address substitution as CarDataFolder, with a trailing separator added for
             // joining file names.
-            return (CarDataFolder + "\\").Replace("#", address.ToString());
+            return (CarDataFolder + Path.DirectorySeparatorChar).Replace("#", address.ToString());
         }
 
         /// <summary>
@@ -454,7 +454,7 @@ namespace IxveTor.Data.Car
         /// </summary>
         private static string GetSettingsFilePath(int address, CarSettings settings)
         {
-            string savePathFile = CarDataFolder + "\\";
+            string savePathFile = CarDataFolder + Path.DirectorySeparatorChar;
 
             switch (settings)
             {
@@ -649,7 +649,7 @@ namespace IxveTor.Data.Car
                         {
                             // Reading the bytes into memory leaves no file handle open after the
                             // image is loaded.
-                            MemoryStream memStream = new MemoryStream(File.ReadAllBytes(IconFolder + "\\" + name));
+                            MemoryStream memStream = new MemoryStream(File.ReadAllBytes(IconFolder + Path.DirectorySeparatorChar + name));
 
                             BitmapImage bitmapImage = new BitmapImage();
                             bitmapImage.BeginInit();
@@ -672,7 +672,7 @@ namespace IxveTor.Data.Car
 
             /// <summary>
             /// Copies the file into IconFolder and returns its stored name, or "" on failure or
-            /// when the path contains no backslash.
+            /// when the path contains no separator.
             /// </summary>
             public static string Add(string path)
             {
@@ -680,10 +680,10 @@ namespace IxveTor.Data.Car
                 {
                     string[] files = Directory.GetFiles(IconFolder);
 
-                    if (path.IndexOf("\\") < 0)
+                    if (path.IndexOf(Path.DirectorySeparatorChar) < 0)
                         return "";
 
-                    string iconName = path.Substring(path.LastIndexOf("\\") + 1);
+                    string iconName = path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
                     foreach (string file in files)
                     {
@@ -693,7 +693,7 @@ namespace IxveTor.Data.Car
                             iconName = new Random().Next() + iconName;
                     }
 
-                    File.Copy(path, IconFolder + "\\" + iconName);
+                    File.Copy(path, IconFolder + Path.DirectorySeparatorChar + iconName);
 
                     return iconName;
                 }
