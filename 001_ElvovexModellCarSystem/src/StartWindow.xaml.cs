@@ -227,7 +227,7 @@ namespace _Elvovex_Modell__Car_System
 
 
                     /* Navigate to setup article */
-                    Process.Start("https://setup.example/software/");
+                    Process.Start(new ProcessStartInfo("https://setup.example/software/") { UseShellExecute = true });
                     }
                 }
             catch { }

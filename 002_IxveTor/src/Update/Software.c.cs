@@ -9,11 +9,11 @@ namespace IxveTor.Update
 {
 	public class Software
 	{
-		private const string			fileURL							= @"ftp://downloads.example/software/current/SetupWizard.msi";
-		private const string			folderURL						= @"ftp://downloads.example/software/current/";
-		private const string			versionURL						= @"ftp://downloads.example/software/current/version";
-		private static readonly string	DownloadFolderPath				= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Sample Hobby CarSystem\Update";
-		private static readonly string	DownloadFilePath				= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Sample Hobby CarSystem\Update\SetupWizard.msi";
+		private static string			fileURL							=> folderURL + "SetupWizard.msi";
+		public static string			folderURL { get; set; }		= @"ftp://downloads.example/software/current/";
+		private static string			versionURL						=> folderURL + "version";
+		private static readonly string	DownloadFolderPath				= Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + "Sample Hobby CarSystem" + Path.DirectorySeparatorChar + "Update";
+		private static readonly string	DownloadFilePath				= DownloadFolderPath + Path.DirectorySeparatorChar + "SetupWizard.msi";
 
 		public static bool UpdateAvailable(string versionID)
 		{
@@ -81,7 +81,7 @@ namespace IxveTor.Update
 
 		public static void StartUpdate()
 		{
-			Process.Start(DownloadFilePath);
+			Process.Start(new ProcessStartInfo(DownloadFilePath) { UseShellExecute = true });
 			Environment.Exit(0);
 		}
 
