@@ -21,7 +21,7 @@ namespace IxveTor.Controls.Dialogs
         /// Runs on the parent's dispatcher, so it may be called from a worker thread; blocks until
         /// the dialog closes and returns the slot that closed it.
         /// </summary>
-        public static ControlButton Display(MetroWindow parentWindow, OverlayDialogConfig config)
+        public static ControlButton Display(Window parentWindow, OverlayDialogConfig config)
         {
             ControlButton result = ControlButton.Left;
 
@@ -37,7 +37,7 @@ namespace IxveTor.Controls.Dialogs
 
         #endregion
 
-        public OverlayDialog(MetroWindow parentWindow, OverlayDialogConfig config)
+        public OverlayDialog(Window parentWindow, OverlayDialogConfig config)
         {
 
             InitializeComponent();
