@@ -291,10 +291,10 @@ namespace _Elvovex_Modell__Car_System
             StartWindowProperties.USBStateBrush = Brushes.Lime;
 
             StartWindowProperties.MasterStateBrush = Brushes.Orange;
-            // Each controller left in Bootloader state after connecting is updated here: the MCU
+            // Each controller whose initialisation found an update pending is updated here: the MCU
             // first as step 0, then the RF controller as step 1. Any result other than
             // UpdateComplete ends the program.
-            if (CarSystem.Master.MCU.Status.OpState == IxveTor.Communication.OpState.Bootloader)
+            if (CarSystem.Master.MCU.Status.OpState == IxveTor.Communication.OpState.UpdatePending)
                 {
                 StartWindowProperties.MasterUpdateStep = 0;
 
@@ -317,7 +317,7 @@ namespace _Elvovex_Modell__Car_System
             // StartBootloader(0) is sent to the MCU whether or not it was updated.
             CarSystem.Master.MCU.General.StartBootloader(0);
 
-            if (CarSystem.Master.RF.Status.OpState == IxveTor.Communication.OpState.Bootloader)
+            if (CarSystem.Master.RF.Status.OpState == IxveTor.Communication.OpState.UpdatePending)
                 {
                 StartWindowProperties.MasterUpdateStep = 1;
 

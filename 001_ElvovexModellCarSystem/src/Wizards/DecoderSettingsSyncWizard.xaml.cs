@@ -242,7 +242,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
             SetIcon(settings, SyncAction.Read);
             for (int i = 0; i < 3; i++)
             {
-                var data = IxveTor.Communication.Settings.DecoderSettings.Read(decoder, settings);
+                dynamic data = IxveTor.Communication.Settings.DecoderSettings.Read(decoder, settings);
                 if (data!=null)
                 {
                     // The assignments are resolved at run time from the dynamic result, so a

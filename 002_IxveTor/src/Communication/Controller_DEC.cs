@@ -19,6 +19,11 @@ namespace IxveTor.Communication
             Hardware = 0x02,
             Boot = 0x03,
             FXX = 0x04,
+            General = DCC,
+            Macros = Hardware,
+            PortMapping = Customization,
+            FxxConfig = FXX,
+            DCC_Address = DCC,
         };
 
         private Controller_DEC Host { get; set; }

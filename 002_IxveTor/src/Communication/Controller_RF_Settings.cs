@@ -12,7 +12,8 @@ namespace IxveTor.Communication
         {
             Hardware,
             Boot,
-            Garage
+            Garage,
+            HSI_Mapping
         }
 
         private Controller_RF Host { get; set; }

@@ -18,7 +18,10 @@ namespace IxveTor.Communication
         CleanUpError,
         FinalCheckError,
         Success,
-        UnknownError
+        UnknownError,
+        UpdateComplete = Success,
+        Success_UpToDate = Success,
+        Info_DecoderExists = Success
     }
 
     /// <summary>
@@ -35,7 +38,24 @@ namespace IxveTor.Communication
         WriteProgress,
         WriteCompleted,
         VerifyStarted,
-        VerifyCompleted
+        VerifyCompleted,
+        // The start-up window's names for these steps
+        StartBootloader = InitStarted,
+        LoadUpdater     = InitCompleted,
+        UpdaterStarting = EraseStarted,
+        WaitForUpdater  = EraseCompleted,
+        UpdaterStarted  = WriteStarted,
+        Update          = WriteProgress,
+        UpdateEnding    = WriteCompleted,
+        UpdaterEnded    = VerifyStarted,
+        UpdateComplete  = VerifyCompleted,
+        // The decoder update wizard's names for these steps
+        Waiting_Erase   = InitStarted,
+        Erase           = EraseStarted,
+        Wait_Save       = WriteStarted,
+        Save            = WriteProgress,
+        Wait_Verify     = VerifyStarted,
+        Finished        = VerifyCompleted
     }
 
     /// <summary>
@@ -46,7 +66,9 @@ namespace IxveTor.Communication
         Offline         = 0,
         UpdatePending   = 1,
         Completed       = 2,
-        Aborted         = 3
+        Aborted         = 3,
+        None            = Offline,
+        Bootblock       = Aborted
     }
 
     /// <summary>
@@ -68,7 +90,10 @@ namespace IxveTor.Communication
         Bootloader      = 0,
         Application     = 1,
         UpdatePending   = 2,
-        Error           = 3
+        Error           = 3,
+        Ready           = Application,
+        Update          = UpdatePending,
+        Invalid         = Error
     }
 
     /// <summary>
@@ -77,7 +102,11 @@ namespace IxveTor.Communication
     public enum DataDir
     {
         Get = 0,
-        Set = 1
+        Set = 1,
+        Read = Get,
+        Write = Set,
+        Upstream = Set,
+        MDEC2MGS = Set
     }
 
     public enum MotorDir

@@ -11,6 +11,9 @@ namespace IxveTor.Controls.Dialogs
     {
         Left,
         Center,
-        Right
+        Right,
+        Cancel = Left, Abort = Left, Negative = Left,
+        Offline = Center,
+        Ok = Right, OK = Right, Accept = Right, Neutral = Right, Retry = Right
     }
 }

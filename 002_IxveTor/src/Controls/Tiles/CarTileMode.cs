@@ -14,6 +14,9 @@ namespace IxveTor.Controls.Tiles
         Init,
         Offline,
         UpdatePending,
-        Online
+        Online,
+        Ready = Online,
+        Invalid = Offline,
+        Update = UpdatePending
     }
 }

@@ -7,6 +7,7 @@ namespace IxveTor.Data.Car
     {
         Voltage     = 0,
         CPUTemp     = 1,
-        SpeedStep   = 2
+        SpeedStep   = 2,
+        Distance    = SpeedStep
     }
 }

@@ -8,7 +8,12 @@ namespace IxveTor.Data.Car.Settings
         On,
         Off,
         Rise,
-        Fall
+        Fall,
+        Static = On,
+        Off2On = On,
+        On2Off = Off,
+        Off2On2Off = Rise,
+        On2Off2On = Fall
     }
 
     /// <summary>
@@ -27,6 +32,16 @@ namespace IxveTor.Data.Car.Settings
         Park        = 8,
         FogLight    = 9,
         RearFogLight= 10,
-        Disabled    = 11
+        Disabled    = 11,
+        FoglightFront = FogLight,
+        FoglightRear = RearFogLight,
+        FlasherLeft = IndLeft,
+        FlasherRight = IndRight,
+        FlasherWarning = Hazard,
+        IndicLeft   = IndLeft,
+        IndicRight  = IndRight,
+        Warning     = Hazard,
+        RearPositionLight = Park,
+        CarOff      = Disabled
     }
 }

@@ -9,6 +9,14 @@ namespace IxveTor.Data.Car.Settings
         Standard    = 1,
         CarLight    = 2,
         ACC         = 3,
-        AUX         = 4
+        AUX         = 4,
+        Off         = Disabled,
+        Light       = Standard,
+        LightFunction = CarLight,
+        Input       = AUX,
+        Custom      = Standard,
+        PreDefined  = CarLight,
+        TrainDepartureLight = ACC,
+        DCCFunctionSimulation = AUX
     }
 }
