@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using IxveTor.Communication;
+using IxveTor.Communication.Settings;
+using IxveTor.Data.Car;
+using IxveTor.Data.Car.Settings;
+using Xunit;
+
+namespace IxveTor.Tests
+{
+    public class DecoderSettingsTests
+    {
+        private static Dictionary<CarSettings, object> SyncedGroups(CarData_Settings settings)
+        {
+            // The groups DecoderSettingsSyncWizard reads and writes.
+            return new Dictionary<CarSettings, object>()
+            {
+                { CarSettings.General, settings.General },
+                { CarSettings.PortMapping, settings.PortMapping },
+                { CarSettings.CarLights, settings.CarLights },
+                { CarSettings.FxxConfig, settings.FxxConfig },
+                { CarSettings.MotorCharacteristics, settings.MotorCharacteristics },
+                { CarSettings.MotorMapping, settings.MotorMapping },
+                { CarSettings.MotorProfile, settings.MotorProfile },
+                { CarSettings.ACC, settings.ACC },
+            };
+        }
+
+        [Fact]
+        public void EverySyncedGroupIsWrittenAndReadBack()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(12);
+            CarData_Settings settings = new CarData_Settings(true);
+            settings.General.Name = "Unimog";
+            settings.PortMapping[4].Caption = "Blinker links";
+            settings.CarLights[2].IsEnabled = true;
+            settings.CarLights[2].ActiveLEDs = 2;
+            settings.CarLights[2].LED[0].PWM = new[] { 1, 2, 3, 4 };
+            settings.CarLights[2].LED[1].Fade = new[] { 100, 300 };
+            CarData_Settings_FxxConfig beacon = settings.FxxConfig[0];
+            beacon.Name = "Rundumleuchte";
+            beacon.FxxMode = FxxMode.Standard;
+            beacon.ActiveStates = 2;
+            beacon.StateTimes[1] = 500;
+            beacon.ActiveLEDs = 2;
+            beacon.LED[0].AttachedPort = 3;
+            beacon.LED[0].State[0].Sequence = StateSequence.On;
+            beacon.LED[0].PWM_On = 200;
+            beacon.LED[1].AttachedPort = 5;
+            beacon.LED[1].State[1].Sequence = StateSequence.Rise;
+            settings.FxxConfig[1].FxxMode = FxxMode.CarLight;
+            settings.FxxConfig[1].LightFunction = LightFunction.IndLeft;
+            settings.FxxConfig[1].LightFrequency = 2.5;
+            settings.FxxConfig[1].LightAutoOff = 120;
+            settings.FxxConfig[2].FxxMode = FxxMode.AUX;
+            settings.FxxConfig[2].IOSettings = 5;
+            settings.FxxConfig[2].IOValue = 1234;
+            settings.MotorCharacteristics.AccelerationTimeF = 300;
+            settings.MotorMapping.F[2] = 17;
+            settings.MotorProfile.B[27] = new CarData_Settings_MotorConfig_SpeedProfileData() { UserDefined = true, Speed = 100 };
+            settings.ACC.Profile[1] = 42;
+            Dictionary<CarSettings, object> defaults = SyncedGroups(new CarData_Settings(true));
+
+            foreach (KeyValuePair<CarSettings, object> group in SyncedGroups(settings))
+            {
+                Assert.True(DecoderSettings.Write(decoder, group.Key, group.Value), group.Key.ToString());
+                object read = DecoderSettings.Read(decoder, group.Key);
+                Assert.True(DecoderSettings.Compare(group.Key, group.Value, read), group.Key.ToString());
+                Assert.False(DecoderSettings.Compare(group.Key, defaults[group.Key], read), group.Key.ToString());
+            }
+        }
+    }
+}

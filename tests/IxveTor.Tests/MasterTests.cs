@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
+using IxveTor.Communication;
+using Xunit;
+
+namespace IxveTor.Tests
+{
+    public class MasterTests
+    {
+        [Fact]
+        public void SyncGarageGivesEachBoardTheLocalCarsAndReturnsTheOthers()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            master.Device.RF.Working.Garage.AddRange(new[] { 3, 7 });
+
+            List<int> others = master.Master.SyncGarage(new List<int>() { 3, 5 });
+
+            Assert.Equal(new[] { 7 }, others);
+            Assert.Equal(new[] { 3, 7, 5 }, master.Device.RF.Stored.Garage);
+            Assert.Equal(new[] { 3, 5 }, master.Device.MCU.Stored.Garage);
+            // Both boards were reset and run with what they stored.
+            Assert.Equal(3, master.Master.RF.Control.Garage_NumCars()[0]);
+            Assert.Equal(2, master.Master.MCU.Control.Garage_NumCars()[0]);
+        }
+
+        [Fact]
+        public void LiveControlReachesTheBoardsAndTheDecoder()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(5);
+
+            master.Master.RF.Control.Garage_Car_DCC(DataDir.Set, 5, 0x25, 0x00010204);
+            Assert.Equal(new byte[] { 5, 0, 0x25, 0x04, 0x02, 0x01, 0x00, 0x00 },
+                master.Device.RF.Working.Values[(Protocol.CommandGroups.Control, Protocol.Control.RF.Garage_Car_DCC, 0, 5)]);
+
+            master.Master.SetDCCOverride(5, true);
+            Assert.True(master.Master.GetDCCOverride(5));
+            Assert.False(master.Master.GetDCCOverride(6));
+            Assert.Equal(0x01, master.Master.RF.Control.Garage_Car_DCCOverride(DataDir.Get, 5)[2]);
+
+            master.Master.SetSupervisor(false);
+            Assert.Equal(new byte[] { 0, 0 }, master.Master.RF.Control.Garage_SupervisorState(DataDir.Get).Take(2));
+
+            decoder.Control.PortTest(DataDir.Set, 1, 1 << 4, 200);
+            Assert.Equal(new byte[] { 1, 0x10, 0, 0, 200 }, decoder.Control.PortTest(DataDir.Get).Take(5));
+        }
+    }
+}
