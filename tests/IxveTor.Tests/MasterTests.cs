@@ -44,5 +44,23 @@ namespace IxveTor.Tests
             decoder.Control.PortTest(DataDir.Set, 1, 1 << 4, 200);
             Assert.Equal(new byte[] { 1, 0x10, 0, 0, 200 }, decoder.Control.PortTest(DataDir.Get).Take(5));
         }
+
+        [Fact]
+        public void HSIMappingSavedOnTheRFBoardIsReadBack()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_RF_Settings settings = master.Master.RF.Settings;
+
+            // As the Master page saves: each record of four car numbers, the mode, then the block.
+            byte[] written = settings.HSI_Mapping(DataDir.Write, 7, 3, 0x123, 0, 4093);
+            settings.HSI_Mode(DataDir.Write, 2);
+            settings.Save(Controller_RF_Settings.Settings.HSI_Mapping);
+            master.Master.RF.General.Reset();
+
+            byte[] read = settings.HSI_Mapping(DataDir.Read, 7);
+            Assert.Equal(written.Skip(2), read.Skip(2));
+            Assert.Equal(0x123, ((read[3] >> 4) | (read[4] << 4)) & 0xFFF);
+            Assert.Equal(2, settings.HSI_Mode(DataDir.Read)[0]);
+        }
     }
 }

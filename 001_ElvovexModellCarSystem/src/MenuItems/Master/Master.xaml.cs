@@ -383,8 +383,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
         {
             if(savePending)
             {
-                // The Neutral button on this dialog means "save and leave"; any other choice stays
-                // on the page.
+                // The Neutral button on this dialog means "save and leave"; any other choice leaves
+                // without saving.
                 if (OverlayDialog.Display(Application.Current.MainWindow, (OverlayDialogConfig)TryFindResource("DecoderSettings_ErrorDialog_SavePending")) == ControlButton.Neutral)
                 {
                     if (Verify())
