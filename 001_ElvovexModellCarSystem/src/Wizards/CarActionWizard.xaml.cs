@@ -60,6 +60,9 @@ namespace _Elvovex_Modell__Car_System.Wizards
             // car was offline at the moment the dialog opened. The value is not refreshed
             // afterwards.
             DecoderOnline = carData.Online;
+
+            // Closing the menu without a button (Alt+F4) chooses nothing.
+            CloseAction = Actions.Abort;
         }
 
         /// <summary>

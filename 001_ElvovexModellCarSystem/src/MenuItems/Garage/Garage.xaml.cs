@@ -140,6 +140,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
             tile.Update += Tile_Update;
             tile.ChangeAddress += Tile_ChangeAddress;
             tile.Delete += Tile_Delete;
+            tile.RightButtonClick += Tile_RightButtonClick;
 
             tile.OverrideDCC_ButtonClicked += Tile_DCCOverrideButtonClicked;
             tile.Lights_ButtonClicked += Tile_LightStateButtonClicked;
@@ -480,6 +481,25 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
                         if (fsd && !car.ExportSettings(saveFileDialog.FileName))
                             MessageBox.Show("Save failed");
+                    break;
+
+                    // The other actions are the tile's own jobs; Abort does nothing.
+                    case CarActionWizard.Actions.Address:
+                        Tile_ChangeAddress(tile, e);
+                    break;
+
+                    case CarActionWizard.Actions.Update:
+                        Tile_Update(tile, e);
+                    break;
+
+                    // Control opens the car's dashboard, and leaves it open when it already is.
+                    case CarActionWizard.Actions.Control:
+                        if (CarSystem.Garage.SelectedAddress != carAddress)
+                            Tile_Selected(tile, e);
+                    break;
+
+                    case CarActionWizard.Actions.Delete:
+                        Tile_Delete(tile, e);
                     break;
                 }
             }

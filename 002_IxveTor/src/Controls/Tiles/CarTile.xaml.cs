@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using IxveTor.Data.Car;
 using IxveTor.Controls.Text;
 using IxveTor.Controls.Buttons;
@@ -19,6 +20,7 @@ namespace IxveTor.Controls.Tiles
         public delegate void DeleteEvent(object sender, RoutedEventArgs e);
         public delegate void OverrideDCC_ButtonClickedEvent(object sender, RoutedEventArgs e);
         public delegate void Lights_ButtonClickedEvent(object sender, RoutedEventArgs e);
+        public delegate void RightButtonClickEvent(object sender, RoutedEventArgs e);
 
         public event OverrideDCC_ButtonClickedEvent OverrideDCC_ButtonClicked;
         public event Lights_ButtonClickedEvent Lights_ButtonClicked;
@@ -26,6 +28,7 @@ namespace IxveTor.Controls.Tiles
         public event ChangeAddressEvent ChangeAddress;
         public event UpdateEvent Update;
         public event DeleteEvent Delete;
+        public event RightButtonClickEvent RightButtonClick;
 
         /// <summary>
         /// Disabled parts are dimmed to half opacity instead of hidden, which keeps the tile layout
@@ -204,6 +207,16 @@ namespace IxveTor.Controls.Tiles
             e.Handled = true;
 
             this.Select?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// A right-click on the tile asks for the car's action menu.
+        /// </summary>
+        private void Tile_RightClick(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = true;
+
+            this.RightButtonClick?.Invoke(this, e);
         }
 
         private void OverrideDCC_Click(object sender, RoutedEventArgs e)
