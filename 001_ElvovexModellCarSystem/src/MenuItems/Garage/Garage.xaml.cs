@@ -180,6 +180,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                 CarSystem.Master.SetSupervisor(false);
 
                 RemoveTile(carAddress);
+                Tiles.Remove(carAddress);
                 CarSystem.Garage.DeleteCar(carAddress);
                 CarSystem.Master.DisconnectDecoder(carAddress);
                 CarSystem.Master.DeleteGarageCar(carAddress);
@@ -342,6 +343,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
             carStackPanel.UnregisterName(tileName);
             carStackPanel.RegisterName(newTileName, tile);
+            // LoadCars then finds the tile under the new address and keeps it (with its mode).
+            Tiles.Remove(carAddress);
+            Tiles[newAddress] = tile;
 
             tile.Name = newTileName;
             tile.SetCarData(CarSystem.Garage.Cars[newAddress]);
