@@ -20,8 +20,8 @@ namespace _Elvovex_Modell__Car_System.Wizards
     {
         #region Property
         /// <summary>
-        /// Null only after Cancel, so callers can tell an aborted wizard from an accepted one by
-        /// this property.
+        /// Null unless the wizard was accepted (after Cancel and after the window's own close), so
+        /// callers can tell an aborted wizard from an accepted one by this property.
         /// </summary>
         public CarData CarData { get; private set; }
 
@@ -278,7 +278,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 case ControlButton.Accept:
                     // Checken, ob plausibler Datensatz
                     if (Verify() == false) return;
-                    Close();
+                    DialogResult = true;
                     break;
                 default:
                     Close();
@@ -314,6 +314,18 @@ namespace _Elvovex_Modell__Car_System.Wizards
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// However the window closes, the scan stops; unless it was accepted, no car is returned.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            Scanner.Stop();
+            if (DialogResult != true)
+                CarData = null;
+
+            base.OnClosed(e);
         }
 
         #endregion
@@ -358,6 +370,10 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 scanProgressBar.Value = progress;
                 // 4094 matches the progress bar Maximum in the XAML; both must change together.
                 scanProgressText.Text = progress + " / 4094";
+
+                // The last address ends the scan: the button stops the scanner and offers a new scan.
+                if (progress == 4093 && Scanner.IsActive)
+                    ScanControl_Click(null, null);
             });
         }
 

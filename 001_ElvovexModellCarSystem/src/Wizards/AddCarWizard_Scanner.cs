@@ -55,8 +55,8 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 Scan(ScanCancelToken);
             });
 
-            // IsActive is set right after the scan task is queued and is not cleared when a scan
-            // runs to completion.
+            // IsActive is set right after the scan task is queued. A scan that runs to completion
+            // leaves it to the wizard, which calls Stop at the last address.
             IsActive = true;
         }
 
