@@ -72,7 +72,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                             addressTBorder.BorderBrush = Brushes.Red;
                             return;
                         }
-                        Close();
+                        DialogResult = true;
                     }
                     break;
 
@@ -80,6 +80,17 @@ namespace _Elvovex_Modell__Car_System.Wizards
                     Close();
                     break;
             }
+        }
+
+        /// <summary>
+        /// Closed without OK (Alt+F4), the wizard changes nothing.
+        /// </summary>
+        protected override void OnClosed(System.EventArgs e)
+        {
+            if (DialogResult != true)
+                NewAddress = null;
+
+            base.OnClosed(e);
         }
 
         /// <summary>
