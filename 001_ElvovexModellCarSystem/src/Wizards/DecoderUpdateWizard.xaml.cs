@@ -139,6 +139,8 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 SetProgressArc(0, 360.0);
                 SetProgressArc(1, 360.0);
                 SetIconSource("Icon_OK_Green");
+                // The caller reads this result: the decoder is up to date.
+                UpdaterResult = UpdaterResult.Success_UpToDate;
             }
         }
 
