@@ -24,6 +24,28 @@ namespace IxveTor.Tests
         }
 
         [Fact]
+        public void AddressChangeMovesTheCarOnBothBoardsAndTheDecoderKeepsItsNewAddress()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(5);
+            master.Master.AddGarageCar(3);
+            master.Master.AddGarageCar(5);
+            master.Master.SaveGarageCars();
+
+            // The board and decoder calls of the garage's address change, in its order.
+            master.Master.DeleteGarageCar(5);
+            decoder.Settings.DCC_Address(DataDir.Upstream, 7);
+            decoder.Settings.Save(Controller_DEC_Settings.Settings.DCC_Address);
+            decoder.General.Reset();
+            master.Master.AddGarageCar(7);
+            master.Master.SaveGarageCars();
+
+            Assert.Equal(new[] { 3, 7 }, master.Device.RF.Stored.Garage);
+            Assert.Equal(new[] { 3, 7 }, master.Device.MCU.Stored.Garage);
+            Assert.Equal(new byte[] { 7, 0 }, decoder.Settings.DCC_Address().Take(2));
+        }
+
+        [Fact]
         public void LiveControlReachesTheBoardsAndTheDecoder()
         {
             using ConnectedMaster master = new ConnectedMaster();

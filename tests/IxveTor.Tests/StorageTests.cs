@@ -51,6 +51,29 @@ namespace IxveTor.Tests
         }
 
         [Fact]
+        public void GarageAddsMovesAndDeletesACarWithItsFolder()
+        {
+            // As the add car wizard hands its car to the garage.
+            Garage garage = new Garage();
+            CarData car = new CarData() { Address = 4, Settings = new CarData_Settings(true) };
+            car.Settings.General.Name = "Bagger";
+            Assert.True(garage.AddCar(car));
+            Assert.False(garage.AddCar(new CarData() { Address = 4 }));
+
+            garage.ChangeAddress(4, 6);
+            Assert.Same(car, garage.GetCarData(6));
+            Assert.Equal(6, car.Address);
+            Assert.False(Directory.Exists(StorageManager.GetSettingsFolderPath(4)));
+            CarData moved = new CarData() { Address = 6 };
+            Assert.True(StorageManager.ReadCarSettings(moved));
+            Assert.Equal("Bagger", moved.Settings.General.Name);
+
+            Assert.True(garage.DeleteCar(6));
+            Assert.False(garage.Contains(6));
+            Assert.False(Directory.Exists(StorageManager.GetSettingsFolderPath(6)));
+        }
+
+        [Fact]
         public void ExportedSettingsAreImportedAgain()
         {
             CarData_Settings settings = new CarData_Settings(true);
