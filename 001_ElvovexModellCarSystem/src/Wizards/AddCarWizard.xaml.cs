@@ -371,7 +371,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 // 4094 matches the progress bar Maximum in the XAML; both must change together.
                 scanProgressText.Text = progress + " / 4094";
 
-                // The last address ends the scan: the button stops the scanner and offers a new scan.
+                // The last address ends the scan: the button stops it and offers a new one.
                 if (progress == 4093 && Scanner.IsActive)
                     ScanControl_Click(null, null);
             });
