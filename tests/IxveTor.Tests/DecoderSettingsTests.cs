@@ -69,5 +69,28 @@ namespace IxveTor.Tests
                 Assert.False(DecoderSettings.Compare(group.Key, defaults[group.Key], read), group.Key.ToString());
             }
         }
+
+        [Fact]
+        public void FxxLEDsComeBackInPortOrderWithTheirBrightnessAlsoOnExtensionPorts()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(13);
+            CarData_Settings_FxxConfig[] keys = new CarData_Settings(true).FxxConfig;
+            keys[4].FxxMode = FxxMode.Standard;
+            keys[4].ActiveStates = 1;
+            keys[4].ActiveLEDs = 2;
+            keys[4].LED[0].AttachedPort = 20;
+            keys[4].LED[0].PWM_On = 200;
+            keys[4].LED[1].AttachedPort = 3;
+            keys[4].LED[1].PWM_On = 50;
+
+            Assert.True(DecoderSettings.Write(decoder, CarSettings.FxxConfig, keys));
+            CarData_Settings_FxxConfig read = ((CarData_Settings_FxxConfig[])DecoderSettings.Read(decoder, CarSettings.FxxConfig))[4];
+
+            Assert.Equal(FxxMode.Standard, read.FxxMode);
+            Assert.Equal(2, read.ActiveLEDs);
+            Assert.Equal(new int?[] { 3, 20 }, new[] { read.LED[0].AttachedPort, read.LED[1].AttachedPort });
+            Assert.Equal(new[] { 50, 200 }, new[] { read.LED[0].PWM_On, read.LED[1].PWM_On });
+        }
     }
 }

@@ -338,24 +338,25 @@ namespace IxveTor.Communication.Settings
 						// Bits 0-2 of the general word select the mode; the meaning of bits 3-7
 						// and of the extended word depends on that mode.
 						byte io = (byte) ((general >> 8) & 0xFF);
+						// The ports form a 24-bit mask, as Write_FxxConfig sends it: the extended
+						// word holds ports 0-15 and the upper general byte ports 16-23.
+						int ports = extgen | io << 16;
 
-						for (int j=0; j<16; j++) {
+						for (int j=0; j<24; j++) {
 							if (ledCount >= 8)
 								break;
 
-							if (((extgen >> j) & 0x01) != 0) {
-								// A set bit j in the extended word attaches the next LED to port
-								// j, and bit ledCount of the upper general byte adds 8 to it. Only
-								// the first eight set bits are taken.
-								read[i].LED[ledCount].AttachedPort = j + (((io >> ledCount) & 0x01) != 0 ? 8 : 0);
+							if (((ports >> j) & 0x01) != 0) {
+								// A set bit j attaches the next LED to port j, so the LEDs come
+								// in port order. Only the first eight set bits are taken.
+								read[i].LED[ledCount].AttachedPort = j;
 								ledCount++;
 							}
 						}
 
-						// A Standard function with no ports selected in the extended word is
-						// reported as Disabled. The LED entries filled in above remain on the
-						// object.
-						if (extgen < 1) {
+						// A Standard function with no ports selected is reported as Disabled. The
+						// LED entries filled in above remain on the object.
+						if (ports < 1) {
 							read[i].FxxMode = FxxMode.Disabled;
 							break;
 						}
@@ -739,9 +740,8 @@ namespace IxveTor.Communication.Settings
 					for (int j=0; j<writeData[i].ActiveLEDs; j++)
 						temp[j] = writeData[i].LED[j].Clone();
 
-					// The LED sequences are written in ascending port order, but PWM values are
-					// still taken from the unsorted LED list by index. The two line up only if the
-					// LEDs are already sorted by port.
+					// The LEDs are written in ascending port order, the order the port mask gives
+					// them back in when read.
 					temp = temp.OrderBy(x => x.AttachedPort.Value).ToArray();
 
 					// All eight LED slots are always written, and the unused slots are cleared to
@@ -752,7 +752,7 @@ namespace IxveTor.Communication.Settings
 							for (int k=0; k<12; k++)
 								sequence |= (uint)temp[j].State[k].Sequence << k*2;
 
-							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, sequence, writeData[i].LED[j].PWM_Off, writeData[i].LED[j].PWM_On);
+							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, sequence, temp[j].PWM_Off, temp[j].PWM_On);
 						} else {
 							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, 0, 0, 0);
 						}
