@@ -16,6 +16,7 @@ namespace IxveTor.Tests
             {
                 { CarSettings.General, settings.General },
                 { CarSettings.PortMapping, settings.PortMapping },
+                { CarSettings.PortMappingE, settings.PortMappingE },
                 { CarSettings.CarLights, settings.CarLights },
                 { CarSettings.FxxConfig, settings.FxxConfig },
                 { CarSettings.MotorCharacteristics, settings.MotorCharacteristics },
@@ -33,6 +34,7 @@ namespace IxveTor.Tests
             CarData_Settings settings = new CarData_Settings(true);
             settings.General.Name = "Unimog";
             settings.PortMapping[4].Caption = "Blinker links";
+            settings.PortMappingE[6].Caption = "Kran";
             settings.CarLights[2].IsEnabled = true;
             settings.CarLights[2].ActiveLEDs = 2;
             settings.CarLights[2].LED[0].PWM = new[] { 1, 2, 3, 4 };

@@ -22,6 +22,9 @@ namespace IxveTor.Tests
             car.Settings.ACC.Profile[1] = 42;
             car.Settings.FxxConfig[5].Name = "Rundumleuchte";
             Assert.True(garage.Save());
+            garage.SelectedAddress = 3;
+            car.Settings.PortMappingE[2].Caption = "Kran";
+            Assert.True(garage.SaveCarSettings());
 
             Garage loaded = new Garage();
             Assert.True(loaded.Load());
@@ -32,6 +35,7 @@ namespace IxveTor.Tests
             Assert.Equal(17, again.Settings.MotorMapping.F[2]);
             Assert.Equal(42, again.Settings.ACC.Profile[1]);
             Assert.Equal("Rundumleuchte", again.Settings.FxxConfig[5].Name);
+            Assert.Equal("Kran", again.Settings.PortMappingE[2].Caption);
         }
 
         [Fact]

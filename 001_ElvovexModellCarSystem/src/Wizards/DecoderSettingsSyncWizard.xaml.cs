@@ -59,6 +59,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                     });
                     break;
                 case CarSettings.PortMapping:
+                case CarSettings.PortMappingE:
                     Dispatcher.Invoke(() =>
                     {
                         settingsText.Text = (string)TryFindResource("DecoderSettings_SettingsGroup_PortMapping");
@@ -171,6 +172,9 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 case CarSettings.PortMapping:
                     data = CarData.Settings.PortMapping;
                     break;
+                case CarSettings.PortMappingE:
+                    data = CarData.Settings.PortMappingE;
+                    break;
                 case CarSettings.CarLights:
                     data = CarData.Settings.CarLights;
                     break;
@@ -206,6 +210,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                             decoder.Settings.Save(IxveTor.Communication.Controller_DEC_Settings.Settings.PortMapping);
                             break;
                         case CarSettings.PortMapping:
+                        case CarSettings.PortMappingE:
                             decoder.Settings.Save(IxveTor.Communication.Controller_DEC_Settings.Settings.PortMapping);
                             break;
                         case CarSettings.CarLights:
@@ -254,6 +259,9 @@ namespace _Elvovex_Modell__Car_System.Wizards
                             break;
                         case CarSettings.PortMapping:
                             CarData.Settings.PortMapping = data;
+                            break;
+                        case CarSettings.PortMappingE:
+                            CarData.Settings.PortMappingE = data;
                             break;
                         case CarSettings.CarLights:
                             CarData.Settings.CarLights = data;

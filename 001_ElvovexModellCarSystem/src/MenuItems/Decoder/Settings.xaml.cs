@@ -83,15 +83,15 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             // after ShowDialog returns.
             CarSystem.UI.MainWindow.OverlayEnabled = true;
 
-            // Writes all eight settings groups; the settings array and the action array are paired
+            // Writes all nine settings groups; the settings array and the action array are paired
             // by position and must have the same length.
             Window syncWizard = new Wizards.DecoderSettingsSyncWizard(CarSystem.Garage.SelectedCar,
-                                                                      new CarSettings[] { CarSettings.General, CarSettings.PortMapping, CarSettings.CarLights,
+                                                                      new CarSettings[] { CarSettings.General, CarSettings.PortMapping, CarSettings.PortMappingE, CarSettings.CarLights,
                                                                                           CarSettings.FxxConfig, CarSettings.MotorProfile, CarSettings.MotorCharacteristics,
                                                                                           CarSettings.MotorMapping, CarSettings.ACC },
                                                                       new Wizards.DecoderSettingsSyncWizard.SyncAction[] { Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write,
                                                                                                                            Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write,
-                                                                                                                           Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write })
+                                                                                                                           Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write })
             { Owner = CarSystem.UI.MainWindow };
 
             syncWizard.ShowDialog();
@@ -103,13 +103,13 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         {
             CarSystem.UI.MainWindow.OverlayEnabled = true;
 
-            // A new SyncAction array of length eight holds only the enum's default value (0) in
+            // A new SyncAction array of length nine holds only the enum's default value (0) in
             // every slot, so every group gets the same action. This method is the read-back path.
             Window syncWizard = new Wizards.DecoderSettingsSyncWizard(CarSystem.Garage.SelectedCar,
-                                                                      new CarSettings[] { CarSettings.General, CarSettings.PortMapping, CarSettings.CarLights,
+                                                                      new CarSettings[] { CarSettings.General, CarSettings.PortMapping, CarSettings.PortMappingE, CarSettings.CarLights,
                                                                                           CarSettings.FxxConfig, CarSettings.MotorProfile, CarSettings.MotorCharacteristics,
                                                                                           CarSettings.MotorMapping, CarSettings.ACC },
-                                                                      new Wizards.DecoderSettingsSyncWizard.SyncAction[8])
+                                                                      new Wizards.DecoderSettingsSyncWizard.SyncAction[9])
             { Owner = CarSystem.UI.MainWindow };
 
             syncWizard.ShowDialog();
@@ -122,6 +122,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             {
                 CarSystem.Garage.SaveCarSettings(CarSettings.General);
                 CarSystem.Garage.SaveCarSettings(CarSettings.PortMapping);
+                CarSystem.Garage.SaveCarSettings(CarSettings.PortMappingE);
                 CarSystem.Garage.SaveCarSettings(CarSettings.CarLights);
                 CarSystem.Garage.SaveCarSettings(CarSettings.FxxConfig);
                 CarSystem.Garage.SaveCarSettings(CarSettings.MotorProfile);
@@ -222,9 +223,11 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                                                                            Wizards.DecoderSettingsSyncWizard.SyncAction.Write)
                         { Owner = CarSystem.UI.MainWindow };
                         break;
+                    // The outputs tab edits the extension ports too.
                     case DecoderSettings.PortMapping:
-                        syncWizard = new Wizards.DecoderSettingsSyncWizard(CarSystem.Garage.SelectedCar, CarSettings.PortMapping,
-                                                                           Wizards.DecoderSettingsSyncWizard.SyncAction.Write)
+                        syncWizard = new Wizards.DecoderSettingsSyncWizard(CarSystem.Garage.SelectedCar,
+                                                                           new CarSettings[] { CarSettings.PortMapping, CarSettings.PortMappingE },
+                                                                           new Wizards.DecoderSettingsSyncWizard.SyncAction[] { Wizards.DecoderSettingsSyncWizard.SyncAction.Write, Wizards.DecoderSettingsSyncWizard.SyncAction.Write })
                         { Owner = CarSystem.UI.MainWindow };
                         break;
                     // Lights and function keys are always written together, because either tab can

@@ -208,6 +208,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 CarSystem.Garage.SelectedCar.Settings.PortMappingE[i] = UserData.PortMappingE[i];
 
             CarSystem.Garage.SaveCarSettings(CarSettings.Port);
+            CarSystem.Garage.SaveCarSettings(CarSettings.PortMappingE);
         }
 
         public bool SavePending

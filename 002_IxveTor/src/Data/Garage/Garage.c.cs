@@ -128,6 +128,7 @@ namespace IxveTor.Data.Garage
 
 			ret &= SaveCarSettings(CarSettings.General);
 			ret &= SaveCarSettings(CarSettings.PortMapping);
+			ret &= SaveCarSettings(CarSettings.PortMappingE);
 			ret &= SaveCarSettings(CarSettings.CarLights);
 			ret &= SaveCarSettings(CarSettings.FxxConfig);
 			ret &= SaveCarSettings(CarSettings.MotorCharacteristics);
