@@ -37,6 +37,8 @@ namespace IxveTor.Tests
             settings.PortMappingE[6].Caption = "Kran";
             settings.CarLights[2].IsEnabled = true;
             settings.CarLights[2].ActiveLEDs = 2;
+            settings.CarLights[2].LED[0].Port = 4;
+            settings.CarLights[2].LED[1].Port = 18;
             settings.CarLights[2].LED[0].PWM = new[] { 1, 2, 3, 4 };
             settings.CarLights[2].LED[1].Fade = new[] { 100, 300 };
             CarData_Settings_FxxConfig beacon = settings.FxxConfig[0];

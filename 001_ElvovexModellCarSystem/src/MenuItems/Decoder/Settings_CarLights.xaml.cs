@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using IxveTor.Controls.Dialogs;
@@ -186,9 +187,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         }
         public void Save()
         {
-            // Array.Clone copies only the array, so the saved car and UserData hold the same light
-            // objects until Load clones them again.
-            CarSystem.Garage.SelectedCar.Settings.CarLights = ((CarData_Settings_CarLight[])UserData.CarLights.Clone());
+            // The car gets copies, so later edits on this page count as pending until the next Save.
+            CarSystem.Garage.SelectedCar.Settings.CarLights = UserData.CarLights.Select(light => light.Clone()).ToArray();
             CarSystem.Garage.SaveCarSettings(IxveTor.Data.Car.CarSettings.Lights);
         }
         public bool SavePending

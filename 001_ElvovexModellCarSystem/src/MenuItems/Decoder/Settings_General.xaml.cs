@@ -42,7 +42,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 var storedData = CarSystem.Garage.SelectedCar;
                 if (storedData == null) return false;
 
-                return !CarData_Settings_General.Compare(UserData.GeneralSettings, CarSystem.Garage.SelectedCar.Settings.General);
+                // The text boxes reach UserData only in Verify, so they are compared with it here.
+                return !CarData_Settings_General.Compare(UserData.GeneralSettings, CarSystem.Garage.SelectedCar.Settings.General)
+                    || tbName.Text != UserData.GeneralSettings.Name || tbDescription.Text != UserData.GeneralSettings.Description
+                    || tbScale.Text != UserData.GeneralSettings.Scale.ToString();
             }
         }
 

@@ -199,13 +199,13 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
         public void Save()
         {
-            // The edited clones themselves are stored, so after this SavePending reports no
-            // change.
+            // Copies of the edited entries are stored, so after this SavePending reports no change
+            // until the next edit.
             for (int i = 0; i < UserData.PortMapping.Length; i++)
-                CarSystem.Garage.SelectedCar.Settings.PortMapping[i] = UserData.PortMapping[i];
+                CarSystem.Garage.SelectedCar.Settings.PortMapping[i] = UserData.PortMapping[i].Clone();
 
             for (int i = 0; i < UserData.PortMappingE.Length; i++)
-                CarSystem.Garage.SelectedCar.Settings.PortMappingE[i] = UserData.PortMappingE[i];
+                CarSystem.Garage.SelectedCar.Settings.PortMappingE[i] = UserData.PortMappingE[i].Clone();
 
             CarSystem.Garage.SaveCarSettings(CarSettings.Port);
             CarSystem.Garage.SaveCarSettings(CarSettings.PortMappingE);

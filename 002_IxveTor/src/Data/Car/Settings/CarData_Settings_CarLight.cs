@@ -39,14 +39,14 @@ namespace IxveTor.Data.Car.Settings
             {
                 IsEnabled = IsEnabled,
                 ActiveLEDs = ActiveLEDs,
-                LED = (CarData_Settings_CarLightLED[])LED.Clone()
+                LED = LED.Select(led => led.Clone()).ToArray()
             };
         }
 
         /// <summary>
-        /// Compares the arrays element by element, including every LED's PWM and Fade values, but
-        /// Port is not compared. A null anywhere makes the result false, and the catch also turns a
-        /// null element of the array into false.
+        /// Compares the arrays element by element, including every LED's Port, PWM and Fade values.
+        /// A null anywhere makes the result false, and the catch also turns a null element of the
+        /// array into false.
         /// </summary>
         public static bool Compare(CarData_Settings_CarLight[] obj1, CarData_Settings_CarLight[] obj2)
         {
@@ -75,6 +75,9 @@ namespace IxveTor.Data.Car.Settings
                     for (int y = 0; y < obj1[i].LED.Length; y++)
                     {
                         if (obj1[i].LED[y] == null || obj2[i].LED[y] == null)
+                            return false;
+
+                        if (!obj1[i].LED[y].Port.Equals(obj2[i].LED[y].Port))
                             return false;
 
                         if (obj1[i].LED[y].PWM == null || obj2[i].LED[y].PWM == null)

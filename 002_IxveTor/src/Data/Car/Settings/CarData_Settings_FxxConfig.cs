@@ -31,10 +31,6 @@ namespace IxveTor.Data.Car.Settings
         {
             Reset();
         }
-        /// <summary>
-        /// The arrays are copied, but LED elements are shared references, so editing an LED on the
-        /// clone also changes the source.
-        /// </summary>
         public CarData_Settings_FxxConfig Clone()
         {
             return new CarData_Settings_FxxConfig()
@@ -48,7 +44,7 @@ namespace IxveTor.Data.Car.Settings
                 ActiveStates = ActiveStates,
                 ActiveLEDs = ActiveLEDs,
                 StateTimes = (int[])StateTimes.Clone(),
-                LED = (CarData_Settings_FxxConfig_LED[])LED.Clone(),
+                LED = LED.Select(led => led.Clone()).ToArray(),
                 IOSettings = IOSettings,
                 IOValue = IOValue
             };

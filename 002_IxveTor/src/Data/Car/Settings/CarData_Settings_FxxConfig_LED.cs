@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
@@ -75,7 +76,7 @@ namespace IxveTor.Data.Car.Settings
         {
             return new CarData_Settings_FxxConfig_LED()
             {
-                State = (CarData_Settings_FxxConfig_LEDState[])State.Clone(),
+                State = State.Select(state => new CarData_Settings_FxxConfig_LEDState() { Duration = state.Duration, Sequence = state.Sequence, Points = (Point[])state.Points.Clone() }).ToArray(),
                 AttachedPort = AttachedPort,
                 ColorID = ColorID,
                 PWM_Off = PWM_Off,
