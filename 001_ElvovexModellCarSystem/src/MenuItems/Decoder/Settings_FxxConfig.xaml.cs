@@ -174,6 +174,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 break;
             case FxxMode.ACC:
                 cbFxxMode.SelectedIndex = 3;
+                tbName.Text = SelectedFxxConfig.Name;
                 break;
             case FxxMode.Input:
                 cbFxxMode.SelectedIndex = 4;
@@ -366,6 +367,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
             if (!tbIOPWM.Value.HasValue)
                 return;
+            // Only a servo key keeps the field's value; off and on reset the field to 0 as well.
+            if (cbIOMode_Servo.IsChecked != true)
+                return;
             // Stores the servo value shifted up by 180, the inverse of the offset removed when the
             // key is shown.
             SelectedFxxConfig.IOValue = (ushort)((double?)(tbIOPWM.Value + 180)).Value;
@@ -387,8 +391,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 SelectedFxxConfig.IOValue = 180;
                 break;
             }
-            // Resetting the field also fires IOPWM_ValueChanged, which writes 180 into IOValue, so
-            // off or on is stored as 180 whenever the field was not already 0.
+            // Resetting the field also fires IOPWM_ValueChanged, which stores it only for servo.
             tbIOPWM.Value = 0;
         }
 
@@ -396,9 +399,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         {
             if (SelectedFxxConfig == null)
                 return;
-            // The key's text is stored in Description, while the form reads Name when it loads a
-            // key.
-            SelectedFxxConfig.Description = tbName.Text;
+            SelectedFxxConfig.Name = tbName.Text;
         }
     }
 }
