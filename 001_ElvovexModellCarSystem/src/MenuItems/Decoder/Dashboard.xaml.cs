@@ -178,7 +178,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             FxxButtonNames = fx_names;
             FxxButtonIcons = fx_icons;
 
-            //Reset the LivePlot(s)
+            //Reset the LivePlot(s) to the selected car's history (as long as the plots, 120 points)
+            SpeedPoints = CarSystem.Garage.SelectedCar.Telemetry.SpeedStepPoints;
+            VoltagePoints = CarSystem.Garage.SelectedCar.Telemetry.VoltagePoints.ConvertAll(value => (double)value);
             speedPlot.Reset();
             voltagePlot.Reset();
             
@@ -383,9 +385,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         private void FunctionButton_Click(object sender, RoutedEventArgs e)
         {
             FunctionButton button = sender as FunctionButton;
-            // The toggle is done here and the event marked handled, so the key flips at once
-            // locally; the owner of FunctionButtonClicked gets the zero-based index and sends the
-            // real state back through Functions.
+            // The ToggleButton has flipped itself before Click; flipping it back keeps the key at
+            // the car's state, which the owner of FunctionButtonClicked (given the zero-based
+            // index) sends back through Functions.
             button.IsChecked = !button.IsChecked;
 
             e.Handled = true;
@@ -398,8 +400,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
         private void LightState_Click(object sender, RoutedEventArgs e)
         {
-            // Same local-flip-then-notify pattern as the function keys; LightState can later
-            // overwrite this with the car's actual state.
+            // As with the function keys, the key keeps the car's state until LightState sets the new
+            // one.
             btLightState.IsChecked = !btLightState.IsChecked;
 
             e.Handled = true;
@@ -473,6 +475,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         private void ReadSettings_Click(object sender, RoutedEventArgs e)
         {
             CarSystem.UI.Decoder.Settings.ReadAll();
+            // Shows the name, icon and keys read from the decoder.
+            Load();
         }
 
         private void WriteSettings_Click(object sender, RoutedEventArgs e)

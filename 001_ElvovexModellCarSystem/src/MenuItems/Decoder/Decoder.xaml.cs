@@ -34,6 +34,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             // released when the dashboard tab shows.
             CarSystem.UI.Decoder.Settings.Unload();
             decoderItems.SelectedIndex = 0;
+            // The settings may have changed the car's name, icon and keys.
+            CarSystem.UI.Decoder.Dashboard.Load();
         }
 
         public void Load()
