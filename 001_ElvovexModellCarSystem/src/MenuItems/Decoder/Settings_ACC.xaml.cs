@@ -192,6 +192,18 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
 
         /// <summary>
+        /// The wizard has the decoder measure the range sensor's offset and crosstalk, then resets it.
+        /// </summary>
+        private void RangeCalibration_Click(object sender, RoutedEventArgs e)
+        {
+            Window wizard = new Wizards.RangeCalibrationWizard(CarSystem.Garage.SelectedCar) { Owner = CarSystem.UI.MainWindow };
+
+            CarSystem.UI.MainWindow.OverlayEnabled = true;
+            wizard.ShowDialog();
+            CarSystem.UI.MainWindow.OverlayEnabled = false;
+        }
+
+        /// <summary>
         /// Writes the grid rows back into UserData; expects Load to have run, because Profile and
         /// UserData are null before it.
         /// </summary>
