@@ -91,8 +91,6 @@ namespace IxveTor.Tests
             Assert.Equal("Feuerwehr", imported.General.Description);
             Assert.True(CarData_Settings_CarLight.Compare(settings.CarLights, imported.CarLights));
             Assert.Null(StorageManager.ImportCarSettings(Path.Combine(TempAppData.Folder, "missing.json")));
-            File.WriteAllText(file, "{ \"Name\": \"Unimog\", \"Scale\": 87 }");
-            Assert.Null(StorageManager.ImportCarSettings(file));
         }
     }
 }

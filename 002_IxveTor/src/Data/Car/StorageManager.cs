@@ -588,7 +588,7 @@ namespace IxveTor.Data.Car
 
         /// <summary>
         /// Returns null when the file is missing, unreadable, or not valid JSON for
-        /// CarData_Settings, or when it lacks one of the settings groups.
+        /// CarData_Settings.
         /// </summary>
         public static CarData_Settings ImportCarSettings(string filePath)
         {
@@ -600,16 +600,7 @@ namespace IxveTor.Data.Car
                 string serializedData = File.ReadAllText(filePath);
                 // The import file holds the whole settings object in one file, unlike the per-kind
                 // files in the car folder.
-                CarData_Settings settings = (CarData_Settings)JsonConvert.DeserializeObject(serializedData, typeof(CarData_Settings));
-
-                // Any other JSON object, one group's file for instance, deserializes as well and
-                // leaves the groups it lacks null.
-                if (settings == null || settings.General == null || settings.PortMapping == null || settings.PortMappingE == null
-                    || settings.MotorCharacteristics == null || settings.MotorMapping == null || settings.MotorProfile == null
-                    || settings.ACC == null || settings.CarLights == null || settings.FxxConfig == null)
-                    return null;
-
-                return settings;
+                return (CarData_Settings)JsonConvert.DeserializeObject(serializedData, typeof(CarData_Settings));
             }
             catch
             {
