@@ -6,6 +6,9 @@ using IxveTor.Communication;
 using IxveTor.Firmware;
 using MasterDevice;
 
+// The device tests wait on the thread pool's threads for their replies: run one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IxveTor.Tests
 {
     /// <summary>
