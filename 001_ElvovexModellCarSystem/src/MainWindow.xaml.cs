@@ -61,13 +61,19 @@ namespace _Elvovex_Modell__Car_System
             }
 
         /// <summary>
-        /// Raised on a serial port's thread. Like the start window, it asks to retry and ends the
+        /// Raised on a serial port's thread, by each of the Master's ports; one Master's loss is
+        /// handled once and closes its ports. Like the start window, it asks to retry and ends the
         /// program otherwise; a retry runs the start window again.
         /// </summary>
         public void MasterDisconnected(object sender, EventArgs e)
             {
             Dispatcher.Invoke(() =>
                 {
+                if (sender == lostMaster)
+                    return;
+                lostMaster = sender;
+                CarSystem.Master.Disconnect();
+
                 Garage_CloseDashboard(this);
                 master.Unload();
                 garage.LoadCars(new Dictionary<int, CarData>());
@@ -79,6 +85,8 @@ namespace _Elvovex_Modell__Car_System
         #endregion
 
         #region Private
+        private object lostMaster;
+
         private bool StartCarSystem()
             {
             StartWindow startWindow = new StartWindow();
