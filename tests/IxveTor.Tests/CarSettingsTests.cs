@@ -24,11 +24,14 @@ namespace IxveTor.Tests
             brightness[0].LED[0].PWM_On = 9;
             CarData_Settings_FxxConfig[] sequence = car.FxxConfig.Select(key => key.Clone()).ToArray();
             sequence[0].LED[0].State[1].Sequence = StateSequence.Rise;
+            CarData_Settings_MotorProfile profile = car.MotorProfile.Clone();
+            profile.F[3].Speed = 9;
 
             Assert.False(CarData_Settings_CarLight.Compare(lights, car.CarLights));
             Assert.False(CarData_Settings_CarLight.Compare(ports, car.CarLights));
             Assert.False(CarData_Settings_FxxConfig.Compare(brightness, car.FxxConfig));
             Assert.False(CarData_Settings_FxxConfig.Compare(sequence, car.FxxConfig));
+            Assert.False(CarData_Settings_MotorProfile.Compare(profile, car.MotorProfile));
         }
     }
 }

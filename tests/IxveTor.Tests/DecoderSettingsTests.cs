@@ -96,5 +96,62 @@ namespace IxveTor.Tests
             Assert.Equal(new int?[] { 3, 20 }, new[] { read.LED[0].AttachedPort, read.LED[1].AttachedPort });
             Assert.Equal(new[] { 50, 200 }, new[] { read.LED[0].PWM_On, read.LED[1].PWM_On });
         }
+
+        [Fact]
+        public void TextsLongerThanTheDecodersFieldsAreKeptToThem()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(14);
+            CarData_Settings settings = new CarData_Settings(true);
+            string text = new string('x', 100) + new string('y', 100);
+            settings.General.Name = settings.General.Description = text;
+            settings.PortMapping[0].Caption = settings.PortMappingE[0].Caption = settings.FxxConfig[0].Name = text;
+
+            foreach (CarSettings group in new[] { CarSettings.General, CarSettings.PortMapping, CarSettings.PortMappingE, CarSettings.FxxConfig })
+                Assert.True(DecoderSettings.Write(decoder, group, SyncedGroups(settings)[group]), group.ToString());
+            CarData_Settings_General general = (CarData_Settings_General)DecoderSettings.Read(decoder, CarSettings.General);
+
+            Assert.Equal(text.Substring(0, 64), general.Name);
+            Assert.Equal(text.Substring(0, 128), general.Description);
+            Assert.Equal(text.Substring(0, 48), ((CarData_Settings_PortMapping[])DecoderSettings.Read(decoder, CarSettings.PortMapping))[0].Caption);
+            Assert.Equal(text.Substring(0, 16), ((CarData_Settings_PortMappingE[])DecoderSettings.Read(decoder, CarSettings.PortMappingE))[0].Caption);
+            Assert.Equal(text.Substring(0, 36), ((CarData_Settings_FxxConfig[])DecoderSettings.Read(decoder, CarSettings.FxxConfig))[0].Name);
+        }
+
+        [Fact]
+        public void CarLightLEDsWithAPortAreWrittenAndReadBackAcrossAnEmptySlot()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(15);
+            CarData_Settings_CarLight[] lights = new CarData_Settings(true).CarLights;
+            // As the car lights page's Verify leaves them: ActiveLEDs counts the LEDs with a port.
+            lights[0].IsEnabled = true;
+            lights[0].ActiveLEDs = 1;
+            lights[0].LED[1].Port = 5;
+            lights[0].LED[1].PWM = new[] { 10, 20, 30, 40 };
+
+            Assert.True(DecoderSettings.Write(decoder, CarSettings.CarLights, lights));
+            CarData_Settings_CarLight read = ((CarData_Settings_CarLight[])DecoderSettings.Read(decoder, CarSettings.CarLights))[0];
+
+            Assert.Equal(5, read.LED[0].Port);
+            Assert.Equal(new[] { 10, 20, 30, 40 }, read.LED[0].PWM);
+        }
+
+        [Fact]
+        public void FunctionKeyNamesOutlastTheResetAfterTheSyncWizardsSave()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller_DEC decoder = master.AddDecoder(16);
+            CarData_Settings_FxxConfig[] keys = new CarData_Settings(true).FxxConfig;
+            keys[7].Name = "Hupe";
+
+            // DecoderSettingsSyncWizard writes the keys, saves the section that holds them, then
+            // resets the decoder.
+            Assert.True(DecoderSettings.Write(decoder, CarSettings.FxxConfig, keys));
+            decoder.Settings.Save(Controller_DEC_Settings.Settings.FxxConfig);
+            Assert.True(decoder.General.Reset());
+
+            Assert.Equal("Hupe", ((CarData_Settings_FxxConfig[])DecoderSettings.Read(decoder, CarSettings.FxxConfig))[7].Name);
+        }
     }
 }

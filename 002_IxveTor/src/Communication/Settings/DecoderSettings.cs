@@ -457,8 +457,8 @@ namespace IxveTor.Communication.Settings
 		{
 			char[] wc00 = new char[64];
 			// The name is copied into a zeroed 64-char buffer so that unused tail chunks are sent
-			// as NULs. A name longer than 64 throws.
-			System.Array.Copy(writeData.Name.ToArray(), wc00, writeData.Name.Length);
+			// as NULs. A name longer than 64 is cut to 64.
+			System.Array.Copy(writeData.Name.ToArray(), wc00, Math.Min(writeData.Name.Length, wc00.Length));
 
 		   	for (int i=0; i<8; i++) {
 			   	char[] buffer = new char[8];
@@ -470,7 +470,7 @@ namespace IxveTor.Communication.Settings
 
 			
 			wc00 = new char[128];
-			System.Array.Copy(writeData.Description.ToArray(), wc00, writeData.Description.Length);
+			System.Array.Copy(writeData.Description.ToArray(), wc00, Math.Min(writeData.Description.Length, wc00.Length));
 
 		   	for (int i=0; i<16; i++) {
 				char[] buffer = new char[8];
@@ -512,7 +512,7 @@ namespace IxveTor.Communication.Settings
 		{
 			for (int iPort=0; iPort<16; iPort++) {
 				char[] wc00 = new char[48];
-				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, writeData[iPort].Caption.Length);
+				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, Math.Min(writeData[iPort].Caption.Length, wc00.Length));
 
 			   	for (int i=0; i<8; i++) {
 					char[] buffer = new char[6];
@@ -623,13 +623,15 @@ namespace IxveTor.Communication.Settings
 		private static bool Write_CarLights(Controller_DEC decoder, CarData_Settings_CarLight[] writeData)
 		{
 			for (int i=0; i<7; i++) {
-				// A null port is sent as 0. All four ports are sent even when fewer LEDs are
-				// active.
+				// The LEDs with a port go first, in their order, so the decoder's slots
+				// 0..ActiveLEDs-1 hold them wherever they sit on the page. A null port is sent as
+				// 0. All four ports are sent even when fewer LEDs are active.
+				CarData_Settings_CarLightLED[] led = writeData[i].LED.OrderBy(l => l.Port == null).ToArray();
 				int[] port = new int[] {
-					writeData[i].LED[0].Port ?? 0,
-					writeData[i].LED[1].Port ?? 0,
-					writeData[i].LED[2].Port ?? 0,
-					writeData[i].LED[3].Port ?? 0,
+					led[0].Port ?? 0,
+					led[1].Port ?? 0,
+					led[2].Port ?? 0,
+					led[3].Port ?? 0,
 				};
 
 				if (decoder.Settings.DCC_CarLightSetup(DataDir.Set, (CarLight) i, writeData[i].ActiveLEDs, 0, port) == null)
@@ -637,12 +639,12 @@ namespace IxveTor.Communication.Settings
 
 				for (int j=0; j<writeData[i].ActiveLEDs; j++) {
 					int[] updatelight = new int[] {
-						writeData[i].LED[j].PWM[0],
-						writeData[i].LED[j].PWM[1],
-						writeData[i].LED[j].PWM[2],
-						writeData[i].LED[j].PWM[3],
-						writeData[i].LED[j].Fade[0],
-						writeData[i].LED[j].Fade[1],
+						led[j].PWM[0],
+						led[j].PWM[1],
+						led[j].PWM[2],
+						led[j].PWM[3],
+						led[j].Fade[0],
+						led[j].Fade[1],
 					};
 
 					if (decoder.Settings.DCC_CarLightConfig(DataDir.Set, (CarLight) i, j, new int[] { updatelight[0], updatelight[1], updatelight[2], updatelight[3] }, new int[] { updatelight[4], updatelight[5] }) == null)
@@ -660,7 +662,7 @@ namespace IxveTor.Communication.Settings
 
 			for (int i=0; i<24; i++) {
 				char[] wc00 = new char[36];
-				System.Array.Copy(writeData[i].Name.ToArray(), wc00, writeData[i].Name.Length);
+				System.Array.Copy(writeData[i].Name.ToArray(), wc00, Math.Min(writeData[i].Name.Length, wc00.Length));
 
 				for (int j=0; j<6; j++) {
 					char[] buffer = new char[6];
@@ -771,7 +773,7 @@ namespace IxveTor.Communication.Settings
 		{
 			for (int iPort=0; iPort<8; iPort++) {
 				char[] wc00 = new char[16];
-				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, writeData[iPort].Caption.Length);
+				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, Math.Min(writeData[iPort].Caption.Length, wc00.Length));
 
 			   	for (int i=0; i<2; i++) {
 					char[] buffer = new char[8];

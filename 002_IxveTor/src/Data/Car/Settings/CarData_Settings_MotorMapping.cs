@@ -56,15 +56,15 @@ namespace IxveTor.Data.Car.Settings
                 B[i] = new CarData_Settings_MotorConfig_SpeedProfileData();
         }
         /// <summary>
-        /// The arrays are copied, but their step objects are shared between the clone and the
+        /// The arrays and their step objects are copied, so the clone shares no step with the
         /// source.
         /// </summary>
         public CarData_Settings_MotorProfile Clone()
         {
             return new CarData_Settings_MotorProfile()
             {
-                F = (CarData_Settings_MotorConfig_SpeedProfileData[])F.Clone(),
-                B = (CarData_Settings_MotorConfig_SpeedProfileData[])B.Clone()
+                F = F.Select(step => step.Clone()).ToArray(),
+                B = B.Select(step => step.Clone()).ToArray()
             };
         }
         /// <summary>
