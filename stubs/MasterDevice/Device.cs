@@ -55,24 +55,6 @@ namespace MasterDevice
             SendEvent(car, 0x00, data);
         }
 
-        public void SendOnline(ushort car)
-        {
-            SendEvent(car, 0x01, new byte[8]);
-        }
-
-        public void SendOffline(ushort car)
-        {
-            SendEvent(car, 0x02, new byte[8]);
-        }
-
-        public void SendUploadHeartbeat(ushort car, int dir, int speed, uint functions)
-        {
-            byte[] data = new byte[8];
-            data[0] = (byte)((speed & 0x1F) | (dir & 0x01) << 5);
-            BitConverter.GetBytes(functions).CopyTo(data, 1);
-            SendEvent(car, 0x03, data);
-        }
-
         private void SendEvent(ushort car, byte command, byte[] data)
         {
             rfLine.Send(Frame(0x5FFF, car, command, 0x00, data));

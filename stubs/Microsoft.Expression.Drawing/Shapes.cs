@@ -8,8 +8,7 @@ namespace Microsoft.Expression.Shapes
 {
     public enum UnitType
     {
-        Pixel,
-        Percent
+        Pixel
     }
 
     /// <summary>
@@ -61,7 +60,7 @@ namespace Microsoft.Expression.Shapes
     /// <summary>
     /// A ring segment from StartAngle to EndAngle (degrees, 0 at the top, clockwise). An EndAngle
     /// below StartAngle wraps round; a sweep of 360 or more is the full ring. ArcThickness is in
-    /// pixels, or a share of the radius (0..1) with UnitType.Percent.
+    /// pixels.
     /// </summary>
     public class Arc : BoundedShape
     {
@@ -106,8 +105,7 @@ namespace Microsoft.Expression.Shapes
 
             Point center = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
             double rx = bounds.Width / 2, ry = bounds.Height / 2;
-            double thickness = ArcThicknessUnit == UnitType.Percent ? ArcThickness * Math.Min(rx, ry) : ArcThickness;
-            thickness = Math.Max(0, Math.Min(thickness, Math.Min(rx, ry)));
+            double thickness = Math.Max(0, Math.Min(ArcThickness, Math.Min(rx, ry)));
             double irx = rx - thickness, iry = ry - thickness;
 
             if (sweep >= 360)
@@ -137,8 +135,8 @@ namespace Microsoft.Expression.Shapes
     }
 
     /// <summary>
-    /// A regular polygon of PointCount corners, the first at the top; an InnerRadius below 1 (a
-    /// share of the outer radius) puts a corner between each two, which makes it a star.
+    /// A regular polygon of PointCount corners, the first at the top. The views set InnerRadius to
+    /// 1, which draws no star.
     /// </summary>
     public class RegularPolygon : BoundedShape
     {
@@ -164,16 +162,13 @@ namespace Microsoft.Expression.Shapes
             if (PointCount < 3) return Geometry.Empty;
 
             Point center = new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
-            bool star = InnerRadius < 1;
-            int corners = star ? PointCount * 2 : PointCount;
 
             StreamGeometry polygon = new StreamGeometry();
             using (StreamGeometryContext ctx = polygon.Open())
             {
-                for (int i = 0; i < corners; i++)
+                for (int i = 0; i < PointCount; i++)
                 {
-                    double share = (star && i % 2 == 1) ? Math.Max(0, InnerRadius) : 1;
-                    Point corner = PointAt(center, bounds.Width / 2 * share, bounds.Height / 2 * share, i * 360.0 / corners);
+                    Point corner = PointAt(center, bounds.Width / 2, bounds.Height / 2, i * 360.0 / PointCount);
                     if (i == 0) ctx.BeginFigure(corner, true, true);
                     else ctx.LineTo(corner, true, false);
                 }

@@ -21,6 +21,8 @@ namespace IxveTor.Tests
             Assert.Equal("PROGRAM ", master.Device.RF.OpState);
 
             Assert.Equal(ControllerInit.UpdatePending, master.Master.MCU.Initialize());
+            // The start window updates a board in this state.
+            Assert.Equal(OpState.UpdatePending, master.Master.MCU.Status.OpState);
             Assert.Equal("BOOTLOAD", master.Device.MCU.OpState);
         }
 

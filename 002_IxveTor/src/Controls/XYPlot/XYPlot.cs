@@ -155,8 +155,7 @@ namespace IxveTor.Controls.XYPlot
         /// Guides across the graph and ticks out of its bottom (X) or left (Y) edge, minor before
         /// major, then one label per major tick. A label starts at the end of its tick and is moved
         /// by the offsets: X labels XLabelTickOffset left and YLabelTickOffset down, Y labels (right
-        /// aligned) XLabelTickOffset left and YLabelTickOffset up. DualLabels repeats them on the
-        /// opposite edge, which has no ticks.
+        /// aligned) XLabelTickOffset left and YLabelTickOffset up.
         /// </summary>
         private void Draw_Axis(PlotConfig_Axis axis, bool isX)
         {
@@ -181,20 +180,6 @@ namespace IxveTor.Controls.XYPlot
                 else
                 {
                     Canvas.SetRight(label, width - m.Left + axis.MajorTickLength + axis.XLabelTickOffset);
-                    Canvas.SetTop(label, at - axis.YLabelTickOffset);
-                }
-                if (!axis.DualLabels)
-                    continue;
-
-                label = AddLabel(axis, i);
-                if (isX)
-                {
-                    Canvas.SetLeft(label, at - axis.XLabelTickOffset);
-                    Canvas.SetBottom(label, height - m.Top + axis.YLabelTickOffset);
-                }
-                else
-                {
-                    Canvas.SetLeft(label, width - m.Right + axis.XLabelTickOffset);
                     Canvas.SetTop(label, at - axis.YLabelTickOffset);
                 }
             }
