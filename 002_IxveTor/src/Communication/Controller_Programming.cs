@@ -96,7 +96,7 @@ namespace IxveTor.Communication
                 else
                 {
                     for (var i = 0; i < 6; i++)
-                        if (ack.ACK.Data[0] != req.Data[0])
+                        if (ack.ACK.Data[i] != req.Data[i])
                             return false;
                 }
 
@@ -150,7 +150,7 @@ namespace IxveTor.Communication
             if ((ack != null) && (ack.ACK != null))
             {
                 for (var i = 0; i < 6; i++)
-                    if (ack.ACK.Data[0] != req.Data[0])
+                    if (ack.ACK.Data[i] != req.Data[i])
                         return false;
 
                 return true;
