@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
 using IxveTor.Communication;
 using Xunit;
@@ -36,6 +37,26 @@ namespace IxveTor.Tests
             Assert.Equal(string.Empty, decoder.General.Identify());
             Assert.True(watch.ElapsedMilliseconds < 2 * Protocol.General.Timeouts.Identify);
 
+            master.Device.AddDecoder(9);
+            Assert.Contains("D-RF", decoder.General.Identify());
+        }
+
+        [Fact]
+        public void WriteThatFailsDoesNotHoldItsAddressQueue()
+        {
+            using ConnectedMaster master = new ConnectedMaster();
+            Controller decoder = new Controller(9, master.RFPort, ControllerID.DEC);
+
+            // The unanswered request's timeout starts the one queued behind it on the closed port.
+            Task<string> unanswered = Task.Run(() => decoder.General.Identify());
+            Task<string> queued = Task.Run(() => decoder.General.Identify());
+            Thread.Sleep(100);
+            master.RFPort.Port.Close();
+            Task.WaitAll(unanswered, queued);
+            // A request queued on the closed port fails at once.
+            Assert.Equal(string.Empty, decoder.General.Identify());
+
+            master.RFPort.Port.Open();
             master.Device.AddDecoder(9);
             Assert.Contains("D-RF", decoder.General.Identify());
         }

@@ -147,6 +147,7 @@ namespace IxveTor.Communication
                         if (!StartTransfer(CurrentTransfers[queueKey]))
                         {
                             CurrentTransfers[queueKey].WaitHandle.Set();
+                            CurrentTransfers[queueKey] = null;
                         }
                     }
                     else
@@ -162,9 +163,9 @@ namespace IxveTor.Communication
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The ACK check stops it from cancelling a transfer whose
-        /// reply was already handled. Either way, the next queued transfer for the same address is
-        /// started.
+        /// Runs on a thread-pool thread. It cancels only the transfer its timer belongs to, so a
+        /// reply already handled or a later transfer is left alone. Either way, a free address starts
+        /// its next queued transfer.
         /// </summary>
         private void TransferTimeoutHandler(Object sender, ElapsedEventArgs e)
         {
@@ -186,7 +187,7 @@ namespace IxveTor.Communication
                             {
                                 if (CurrentTransfers[queueKey] != null)
                                 {
-                                    if (CurrentTransfers[queueKey].ACK == null)
+                                    if (CurrentTransfers[queueKey] == transferTimer.Transfer)
                                     {
                                         CurrentTransfers[queueKey].ACK = null;
                                         CurrentTransfers[queueKey].WaitHandle.Set();
@@ -198,7 +199,11 @@ namespace IxveTor.Communication
                             {
                                 if (QueuedTransfers[queueKey].Count < 1) { return; }
                                 CurrentTransfers[queueKey] = QueuedTransfers[queueKey].Dequeue();
-                                StartTransfer(CurrentTransfers[queueKey]);
+                                if (!StartTransfer(CurrentTransfers[queueKey]))
+                                {
+                                    CurrentTransfers[queueKey].WaitHandle.Set();
+                                    CurrentTransfers[queueKey] = null;
+                                }
                             }
                         }
                     }
@@ -276,7 +281,11 @@ namespace IxveTor.Communication
                                                 // byte; the rest of the buffer is still parsed.
                                                 if (QueuedTransfers[packet.SrcAddress].Count < 1) { continue; }
                                                 CurrentTransfers[packet.SrcAddress] = QueuedTransfers[packet.SrcAddress].Dequeue();
-                                                StartTransfer(CurrentTransfers[packet.SrcAddress]);
+                                                if (!StartTransfer(CurrentTransfers[packet.SrcAddress]))
+                                                {
+                                                    CurrentTransfers[packet.SrcAddress].WaitHandle.Set();
+                                                    CurrentTransfers[packet.SrcAddress] = null;
+                                                }
                                             }
                                         }
                                     }
