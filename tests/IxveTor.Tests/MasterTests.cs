@@ -54,6 +54,9 @@ namespace IxveTor.Tests
             master.Master.RF.Control.Garage_Car_DCC(DataDir.Set, 5, 0x25, 0x00010204);
             Assert.Equal(new byte[] { 5, 0, 0x25, 0x04, 0x02, 0x01, 0x00, 0x00 },
                 master.Device.RF.Working.Values[(Protocol.CommandGroups.Control, Protocol.Control.RF.Garage_Car_DCC, 0, 5)]);
+            master.Master.MCU.Control.Garage_Car_DCC(DataDir.Set, 5, 0x25, 0x00010204);
+            Assert.Equal(new byte[] { 5, 0, 0x25, 0x04 }, master.Master.RF.Control.Garage_Car_DCC(DataDir.Get, 5).Take(4));
+            Assert.Equal(new byte[] { 5, 0, 0x25, 0x04 }, master.Master.MCU.Control.Garage_Car_DCC(DataDir.Get, 5).Take(4));
 
             master.Master.SetDCCOverride(5, true);
             Assert.True(master.Master.GetDCCOverride(5));

@@ -179,12 +179,11 @@ namespace IxveTor.Communication
             byte type = Protocol.Control.MCU.Garage_Car_DCC;
             byte flags = Convert.ToByte((byte)dataDir << 6);
             DataPacket packet = new DataPacket(group, type, flags, this.Host.Address);
-            // For Get nothing is written, so Data keeps whatever DataPacket initialises it with
-            // and no car address is sent.
+            // The car address is sent for Get too, so a read selects the car; the rest only for Set.
+            packet.Data[0] = Convert.ToByte(address & 0xFF);
+            packet.Data[1] = Convert.ToByte((address >> 0x08) & 0xFF);
             if (dataDir == DataDir.Set)
             {
-                packet.Data[0] = Convert.ToByte(address & 0xFF);
-                packet.Data[1] = Convert.ToByte((address >> 0x08) & 0xFF);
                 // Speed and direction share one byte; their split within it is left to the
                 // receiver.
                 packet.Data[2] = Convert.ToByte(speedDir & 0xFF);

@@ -175,7 +175,7 @@ namespace IxveTor.Communication
         }
 
         /// <summary>
-        /// Only Set fills the payload. Get sends eight zero bytes.
+        /// Get sends only the car's address; Set fills the payload.
         /// </summary>
         public byte[] Garage_Car_DCC(DataDir dataDir = DataDir.Get, ushort address = 0x00, byte speedDir = 0x00, uint functions = 0x00)
         {
@@ -185,10 +185,10 @@ namespace IxveTor.Communication
 
             var req = new DataPacket(cg, cm, op, Host.Address);
 
+            req.Data[0] = Convert.ToByte(address & 0x00ff);
+            req.Data[1] = Convert.ToByte((address & 0xff00) >> 8);
             if (dataDir == DataDir.Set)
             {
-                req.Data[0] = Convert.ToByte(address & 0x00ff);
-                req.Data[1] = Convert.ToByte((address & 0xff00) >> 8);
                 req.Data[2] = Convert.ToByte(speedDir & 0xff);
                 // Functions are sent as a little-endian 32-bit value in Data[3..6]. Example:
                 // 0x00010203 is sent as 03 02 01 00.
