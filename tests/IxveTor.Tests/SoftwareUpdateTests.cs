@@ -19,7 +19,7 @@ namespace IxveTor.Tests
         public void NewVersionIsFoundAndItsInstallerDownloaded()
         {
             string served = Directory.CreateDirectory(Path.Combine(TempAppData.Folder, "ftp")).FullName;
-            File.WriteAllText(Path.Combine(served, "version"), "2.1.0.0");
+            File.WriteAllText(Path.Combine(served, "version"), "2.1.0.0\n");
             byte[] installer = { 0xD0, 0xCF, 0x11, 0xE0, 1, 2, 3 };
             File.WriteAllBytes(Path.Combine(served, "SetupWizard.msi"), installer);
 

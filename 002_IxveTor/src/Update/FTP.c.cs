@@ -16,13 +16,11 @@ namespace IxveTor.Update
 
 				request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
 
-				FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-				Stream responseStream   = response.GetResponseStream();
-				StreamReader reader     = new StreamReader(responseStream);
-				string version          = reader.ReadToEnd();
-				reader.Close();
-				response.Close();
-				return version;
+				using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+				using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+				{
+					return reader.ReadToEnd();
+				}
 			}
 			catch
 			{

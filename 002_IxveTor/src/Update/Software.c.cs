@@ -25,12 +25,11 @@ namespace IxveTor.Update
 
 				request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
 
-				FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-				Stream responseStream   = response.GetResponseStream();
-				StreamReader reader     = new StreamReader(responseStream);
-				currentVersion          = reader.ReadToEnd();
-				reader.Close();
-				response.Close();
+				using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+				using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+				{
+					currentVersion = reader.ReadToEnd().Trim();
+				}
 			}
 			catch (Exception)
 			{
