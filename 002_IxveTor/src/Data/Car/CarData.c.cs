@@ -35,7 +35,7 @@ namespace IxveTor.Data.Car
 		{
 			try
 			{
-				lock (this.Settings)
+				lock (this)
 				{
 					System.IO.File.WriteAllText(targetPath, JsonConvert.SerializeObject(Settings));
 				}
@@ -51,7 +51,7 @@ namespace IxveTor.Data.Car
 		{
 			try
 			{
-				lock (this.Settings)
+				lock (this)
 				{
 					Settings	= (CarData_Settings) JsonConvert.DeserializeObject(System.IO.File.ReadAllText(targetPath), typeof(CarData_Settings));
 				}

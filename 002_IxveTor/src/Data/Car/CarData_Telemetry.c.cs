@@ -18,14 +18,14 @@ namespace IxveTor.Data.Car
 		{
             get
             {
-				return History.Last();				
+				lock (this) return History.Last();
             }
 		}
 		public List<int>		Points
 		{
 			get
 			{
-				return new List<int>(History);
+				lock (this) return new List<int>(History);
 			}
 		}
 
@@ -143,9 +143,9 @@ namespace IxveTor.Data.Car
 		#region Methods
 		public void		Reset()
 		{
-			VoltageHistory.Reset();
-			TempHistory.Reset();
-			SpeedStepHistory.Reset();
+			lock (VoltageHistory) VoltageHistory.Reset();
+			lock (TempHistory) TempHistory.Reset();
+			lock (SpeedStepHistory) SpeedStepHistory.Reset();
 		}
 
 		public void		Add(CarDataTelemetry group, int value)
