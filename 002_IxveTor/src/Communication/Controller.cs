@@ -40,7 +40,7 @@ namespace IxveTor.Communication
             {
                 // The port manager receives this handle and the timeout. The outer wait of twice
                 // the timeout (80 ms by default) returns null if the handle is never signalled.
-                var e = new EventWaitHandle(false, EventResetMode.AutoReset);
+                using var e = new EventWaitHandle(false, EventResetMode.AutoReset);
                 var transfer = PortManager.QueueTransfer(req, e, timeout);
                 e.WaitOne();
                 return transfer;

@@ -32,7 +32,7 @@ namespace IxveTor.Communication
             var op = Convert.ToByte(settings);
 
             Host.Transfer(new DataPacket(cg, cm, op, Host.Address),
-                Protocol.Settings.RF.Timeouts.Save);
+                Protocol.Settings.RF.Timeouts.Load);
         }
 
         public void Save(Settings settings)
@@ -42,7 +42,7 @@ namespace IxveTor.Communication
             var op = Convert.ToByte(settings);
 
             Host.Transfer(new DataPacket(cg, cm, op, Host.Address),
-                Protocol.Settings.RF.Timeouts.Load);
+                Protocol.Settings.RF.Timeouts.Save);
         }
 
         public void Reset(Settings settings)

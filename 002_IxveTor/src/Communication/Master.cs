@@ -44,8 +44,8 @@ namespace IxveTor.Communication
 
             try
             {
-                // If either Open or the setup after it throws, the catch nulls the port managers
-                // and reports failure.
+                // If either Open or the setup after it throws, the catch closes what was opened,
+                // nulls the port managers and reports failure.
                 MCUPortSerial.Open();
                 RFPortSerial.Open();
                 RFPort = new PortManager(RFPortSerial);
@@ -67,6 +67,8 @@ namespace IxveTor.Communication
             }
             catch
             {
+                if (MCUPortSerial.IsOpen) MCUPortSerial.Close();
+                if (RFPortSerial.IsOpen) RFPortSerial.Close();
                 RFPort = null;
                 MCUPort = null;
                 
@@ -162,7 +164,7 @@ namespace IxveTor.Communication
         /// Sends the state to the radio board and then the main controller. The delay comes after
         /// both sends.
         /// </summary>
-        public async void SetUpdateState(int address, bool state, int delay)
+        public async Task SetUpdateState(int address, bool state, int delay)
         {
             RF.Control.Garage_Car_UpdateState(DataDir.Set, (UInt16)address, state);
             MCU.Control.Garage_Car_UpdateState(DataDir.Set, (UInt16)address, state);

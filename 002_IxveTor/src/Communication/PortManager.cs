@@ -354,10 +354,11 @@ namespace IxveTor.Communication
 
             string _comport = string.Empty;
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
                               "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\"");
 
-            foreach (ManagementObject queryObj in searcher.Get())
+            using ManagementObjectCollection ports = searcher.Get();
+            foreach (ManagementObject queryObj in ports)
             {
                 if (queryObj != null && queryObj.GetPropertyValue("Caption") != null)
                 {

@@ -38,12 +38,12 @@ namespace IxveTor.Communication
             public static readonly byte Control = 0x04;
             public static readonly byte Events = 0x05;
 
-            public static readonly byte General_Mask = (byte)(General << GroupShift);
-            public static readonly byte Status_Mask = (byte)(Diagnostics << GroupShift);
-            public static readonly byte Programming_Mask = (byte)(Programming << GroupShift);
-            public static readonly byte DCCSettings_Mask = (byte)(Settings << GroupShift);
-            public static readonly byte HWSettings_Mask = (byte)(Control << GroupShift);
-            public static readonly byte DCCCommands_Mask = (byte)(Events << GroupShift);
+            public static readonly ushort General_Mask = (ushort)(General << GroupShift);
+            public static readonly ushort Status_Mask = (ushort)(Diagnostics << GroupShift);
+            public static readonly ushort Programming_Mask = (ushort)(Programming << GroupShift);
+            public static readonly ushort DCCSettings_Mask = (ushort)(Settings << GroupShift);
+            public static readonly ushort HWSettings_Mask = (ushort)(Control << GroupShift);
+            public static readonly ushort DCCCommands_Mask = (ushort)(Events << GroupShift);
         }
 
         /// <summary>
