@@ -294,7 +294,8 @@ namespace IxveTor.Controls.FxxEditor
 
         /// <summary>
         /// For currentIndex up to targetIndex, the entries after currentIndex shift down one and
-        /// the moved LED lands at targetIndex, e.g. moving 1 to 3 gives order 0, 2, 3, 1.
+        /// the moved LED lands at targetIndex, e.g. moving 1 to 3 gives order 0, 2, 3, 1; moving
+        /// down, the entries from targetIndex shift up one, e.g. moving 3 to 1 gives 0, 3, 1, 2.
         /// </summary>
         public static void MoveLED(CarData_Settings_FxxConfig fxxConfig, int currentIndex, int targetIndex)
         {
@@ -306,6 +307,10 @@ namespace IxveTor.Controls.FxxEditor
             for(int i=currentIndex; i<targetIndex; ++i)
             {
                 fxxConfig.LED[i] = fxxConfig.LED[i + 1];
+            }
+            for(int i=currentIndex; i>targetIndex; --i)
+            {
+                fxxConfig.LED[i] = fxxConfig.LED[i - 1];
             }
             fxxConfig.LED[targetIndex] = led;
         }
