@@ -271,8 +271,8 @@ namespace IxveTor.Controls.Plots
                 // The count is truncated, then the step is stretched so the last tick lands
                 // exactly on the range end. With XRange 28 and interval 4 the count is 7, giving 8
                 // ticks 0, 4 … 28. With interval 5 the count is 5, the step is 5.6 and the ticks
-                // are 0, 5.6 … 28.
-                int intervalCount = (int)(XRange / XMajorInterval);
+                // are 0, 5.6 … 28. A range below the interval still gets one step, its two ends.
+                int intervalCount = System.Math.Max(1, (int)(XRange / XMajorInterval));
                 double trueInterval = XRange / intervalCount;
 
                 // The loop runs count + 1 times so the range end is included as a tick.
@@ -288,7 +288,7 @@ namespace IxveTor.Controls.Plots
             {
                 XMinorTicks = new List<double>();
 
-                int intervalCount = (int)(XRange / XMinorInterval);
+                int intervalCount = System.Math.Max(1, (int)(XRange / XMinorInterval));
                 double trueInterval = XRange / intervalCount;
 
                 for (int i = 0; i < intervalCount + 1; i++)
@@ -304,7 +304,7 @@ namespace IxveTor.Controls.Plots
 
                 // Y uses the same rule as X; with the defaults YRange 48 and interval 8 give 7
                 // ticks, 0 to 48.
-                int intervalCount = (int)(YRange / YMajorInterval);
+                int intervalCount = System.Math.Max(1, (int)(YRange / YMajorInterval));
                 double trueInterval = YRange / intervalCount;
 
                 for (int i = 0; i < intervalCount + 1; i++)
@@ -318,7 +318,7 @@ namespace IxveTor.Controls.Plots
             {
                 YMinorTicks = new List<double>();
 
-                int intervalCount = (int)(YRange / YMinorInterval);
+                int intervalCount = System.Math.Max(1, (int)(YRange / YMinorInterval));
                 double trueInterval = YRange / intervalCount;
 
                 for (int i = 0; i < intervalCount + 1; i++)
