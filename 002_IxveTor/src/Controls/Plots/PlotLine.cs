@@ -29,8 +29,12 @@ namespace IxveTor.Controls.Plots
         {
             PlotConfig = plotConfig;
             PlotPoints = plotPoints;
-            // Each point is re-subscribed on every collection change, so any change to a point
-            // redraws the line.
+            // The points already in the collection are subscribed here and each point is
+            // re-subscribed on every collection change, so any change to a point redraws the line.
+            foreach (var point in PlotPoints)
+            {
+                point.PropertyChanged += Point_PropertyChanged;
+            }
             PlotPoints.CollectionChanged += PlotPoints_CollectionChanged;
 
             LineHost = new Grid
@@ -43,13 +47,22 @@ namespace IxveTor.Controls.Plots
 
         private void PlotPoints_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.OldItems != null)
+            {
+                foreach (PlotPoint point in e.OldItems)
+                {
+                    point.PropertyChanged -= Point_PropertyChanged;
+                }
+            }
             foreach (var point in PlotPoints)
             {
                 // Removing the handler before adding it keeps each point to one subscription
-                // however often the collection changes. Points that are removed stay subscribed.
+                // however often the collection changes. Removed points are unsubscribed above,
+                // but a Clear gives no old items, so the points it removes stay subscribed.
                 point.PropertyChanged -= Point_PropertyChanged;
                 point.PropertyChanged += Point_PropertyChanged;
             }
+            Update();
         }
 
         private void Point_PropertyChanged(object sender, PropertyChangedEventArgs e)
