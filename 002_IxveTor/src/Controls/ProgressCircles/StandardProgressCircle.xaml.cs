@@ -90,14 +90,14 @@ namespace IxveTor.Controls.ProgressCircles
         /// </summary>
         public double GetProgressValue()
         {
-            return foregroundArc.EndAngle * (MaxVal - MinVal) / 360;
+            return foregroundArc.EndAngle * (MaxVal - MinVal) / 360 + MinVal;
         }
 
         public void SetProgressValue(double val)
         {
             // With MinVal 0 and MaxVal 100, a value of 25 gives 360 / 100 * 25 = 90 degrees, a
             // quarter of the ring.
-            double tmp = (360 / (MaxVal - MinVal) * val); // calculate the progress end angle
+            double tmp = (360 / (MaxVal - MinVal) * (val - MinVal)); // calculate the progress end angle
 
             // setting it between 360 and 0; telling the progress not to go overboard
             if (tmp > 360)
