@@ -17,7 +17,7 @@ namespace IxveTor.Controls.ProgressCircles
         public static readonly DependencyProperty BackgroundColorProperty = DependencyProperty.Register("BackgroundColor", typeof(Brush), typeof(StandardProgressCircle));
         public static readonly DependencyProperty StrokeColorProperty = DependencyProperty.Register("StrokeColor", typeof(Brush), typeof(StandardProgressCircle));
         public static readonly DependencyProperty StrokeWidthProperty = DependencyProperty.Register("StrokeWidth", typeof(double), typeof(StandardProgressCircle));
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(StandardProgressCircle), new PropertyMetadata((double)0));
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(StandardProgressCircle), new PropertyMetadata((double)0, (d, e) => ((StandardProgressCircle)d).SetProgressValue((double)e.NewValue)));
 
         public BitmapImage Icon
         {
@@ -65,8 +65,8 @@ namespace IxveTor.Controls.ProgressCircles
 
 
         /// <summary>
-        /// Bindings and styles write ValueProperty directly and never call this setter, so the arc
-        /// and the text only update when Value is set from code.
+        /// Bindings and styles write ValueProperty directly and never call this setter; the change
+        /// callback in ValueProperty's metadata updates the arc and the text for them.
         /// </summary>
         public double Value
         {
