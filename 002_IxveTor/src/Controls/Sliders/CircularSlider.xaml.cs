@@ -249,9 +249,9 @@ namespace IxveTor.Controls.Sliders
                 if (Tick > 0)
                 {
                     if (Tick % 1 == 0)
-                        value = (int)value / (int)Tick;
+                        value = (int)value / (int)Tick * (int)Tick;
                     else
-                        value = value / Tick;
+                        value = Math.Round(value / Tick) * Tick;
                 }
 
                 // Storing the value first lets the OneWay binding push it into the numeric box,
