@@ -350,7 +350,7 @@ namespace IxveTor.Controls.Sliders
             // past EndAngle give a ratio above 1, and the check below clamps that to Maximum.
             double tmp = ((angle + (360 - StartAngle)) % 360) / fillArc;            //make start angle = 0 and divides by the filled arc to get how many percent the angle is
             double val = Maximum - Minimum;                                         //Value range , Maximum - Minimum
-            double newVal = tmp * val;                                              //Get the percentage; value range * the percent divider of the filled arc
+            double newVal = tmp * val + Minimum;                                    //Get the percentage; value range * the percent divider of the filled arc
             //limit value
             if (newVal > Maximum)
                 newVal = Maximum;
@@ -380,7 +380,7 @@ namespace IxveTor.Controls.Sliders
             // The thumb width is taken off the usable arc so that the thumb's end lands on
             // EndAngle at Maximum. With the defaults and a value of 255: (270 - 4) / 255 * 255 +
             // 225 = 491, so the thumb ends at 495, which is 135 on the circle.
-            double tmp = ((360 + (EndAngle - StartAngle)) - ThumbWidth) / val * value + StartAngle; //Bit complex here... But it works
+            double tmp = ((360 + (EndAngle - StartAngle)) - ThumbWidth) / val * (value - Minimum) + StartAngle; //Bit complex here... But it works
 
 
             thumb.StartAngle = tmp;             //thumb start angle
