@@ -119,7 +119,7 @@ namespace IxveTor.Controls.Sliders
             "Value",
             typeof(double),
             typeof(CircularSlider),
-            new PropertyMetadata((double)0));
+            new PropertyMetadata((double)0, (d, e) => ((CircularSlider)d).SetThumbValue((double)e.NewValue)));
 
         public static readonly DependencyProperty HideUpDownButtonsProperty = DependencyProperty.Register(
             "HideUpDownButtons",
@@ -258,9 +258,8 @@ namespace IxveTor.Controls.Sliders
                 // which raises NumericInput_ValueChanged and comes back into this setter.
                 SetValue(ValueProperty, value);
 
-                // The arcs are not bound to Value, so they are only moved here and in Reset; a
-                // binding that writes ValueProperty directly skips this step and leaves the thumb
-                // where it was.
+                // The arcs are not bound to Value, so they are moved here, in Reset and, for a
+                // binding that writes ValueProperty directly, in ValueProperty's change callback.
                 SetThumbValue(value);
 
                 // Raised as well as the dependency property change, for listeners that use
