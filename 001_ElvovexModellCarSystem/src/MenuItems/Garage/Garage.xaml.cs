@@ -781,7 +781,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     int telemetry_cpu_temp = packet.Data[7] & 0x7F;
 
                     // Voltage
-                    int telemetry_voltage = (((packet.Data[0] >> 6) & 0x03) | (((packet.Data[1] >> 4) & 0x0C) * 4));
+                    int telemetry_voltage = (((packet.Data[0] >> 6) & 0x03) | ((packet.Data[1] >> 4) & 0x0C));
                     CarSystem.Garage.Cars[carAddress].Telemetry.Add(CarDataTelemetry.Voltage, telemetry_voltage);
                     CarSystem.Garage.Cars[carAddress].Telemetry.Add(CarDataTelemetry.CPUTemp, telemetry_cpu_temp);
 
