@@ -194,7 +194,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
         /// </summary>
         private void ReadMapping()
         {
-            hsiMapping = new int?[480];
+            // The array is kept from an earlier read, so a record whose read fails keeps the
+            // values its boxes still show.
+            hsiMapping ??= new int?[480];
 
             for (int i = 0; i < 120; i++)
             {
@@ -240,9 +242,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                     }
                 }
             }
-            // The mode is the first byte of the reply. A value with no matching combo entry falls
-            // back to entry 0.
-            hsiMode = CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Read, 0)[0];
+            // The mode is the first byte of the reply; with no reply it stays as it was. A value
+            // with no matching combo entry falls back to entry 0.
+            hsiMode = CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Read, 0)?[0] ?? hsiMode;
             Dispatcher.Invoke(() =>
             {
                 cbMode.SelectedIndex = hsiMode >= cbMode.Items.Count ? 0 : hsiMode;
