@@ -263,7 +263,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
         }
 
         /// <summary>
-        /// Keeps hsiMapping in step with the box text. Green means a number of 3 or more, orange
+        /// Keeps hsiMapping in step with the box text. Green means a number from 3 to 0xFFE, orange
         /// means "-" (unassigned), and red means anything else; every non-green case stores null.
         /// Called with null event args from ReadMapping and Reset_Click.
         /// </summary>
@@ -274,7 +274,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
 
             if (int.TryParse(tb.Text, out int val))
             {
-                if(val < 3)
+                if(val < 3 || val > 0xFFE)
 				{
                     tb.BorderBrush = Brushes.Red;
                     hsiMapping[index] = null;
