@@ -25,8 +25,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
         private int hsiMode;
 
         /// <summary>
-        /// Set by any key press in a value box and cleared after a save; Back_Click uses it to
-        /// offer saving before leaving.
+        /// Set by any key press in a value box, by Reset, auto-fill and a mode change, and cleared
+        /// after a save; Back_Click uses it to offer saving before leaving.
         /// </summary>
         private bool savePending = false;
 
@@ -322,6 +322,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                 tb.Text = "-";
                 ValueTextBox_TextChanged(tb, null);
             }
+            savePending = true;
         }
 
         private bool Verify()
@@ -424,6 +425,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                     hsiMapping[i] = null;
                 }
             }
+            savePending = true;
         }
 
         /// <summary>
@@ -447,6 +449,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                     hsiMapping[i + 240] = null;
                 }
             }
+            savePending = true;
         }
 
         private void HSIMode_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -454,8 +457,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
             if (cbMode != null)
             {
                 // SelectedIndex is -1 when nothing is selected; that case keeps the previous mode.
+                // Showing the mode just read changes nothing, so only another mode is pending.
                 if (cbMode.SelectedIndex >= 0)
                 {
+                    savePending |= hsiMode != cbMode.SelectedIndex;
                     hsiMode = cbMode.SelectedIndex;
                 }
             }
