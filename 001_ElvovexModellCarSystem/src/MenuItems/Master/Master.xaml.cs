@@ -332,6 +332,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
 
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
+            bool written = true;
             await Task.Run(() =>
             {
                 // Each record gets up to 3 attempts. A reply of exactly 8 bytes counts as success,
@@ -358,6 +359,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                             break;
                         }
                     } while (errCnt < 3);
+                    written &= errCnt == -1;
                 }
 
                 // Order matters here: the mapping records and mode are written first, then Save
@@ -369,7 +371,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
 
                 ReadMapping();
             });
-            // Runs after the background task completes, back on the calling thread.
+            // Runs after the background task completes, back on the calling thread. A record that
+            // was not written leaves the page unsaved and shows no success.
+            if (!written)
+                return;
             savePending = false;
 
             CarSystem.UI.MainWindow.ShowNotification((string)TryFindResource("MasterSettings_Notification_SaveDone_Title"),
