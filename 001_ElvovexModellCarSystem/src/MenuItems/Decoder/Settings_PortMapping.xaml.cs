@@ -99,8 +99,17 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
         private async void SetPortPWM(int port, int pwm)
         {
-            if (port < 24)
-                await Task.Run(() => CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 1, (uint)(1 << port), pwm));
+            // An async void method's exception goes to the dispatcher, not to the caller's catch,
+            // so a failed send leaves test mode here.
+            try
+            {
+                if (port < 24)
+                    await Task.Run(() => CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 1, (uint)(1 << port), pwm));
+            }
+            catch
+            {
+                ExitTestMode();
+            }
         }
 
         private bool TestModeActive { get; set; }
