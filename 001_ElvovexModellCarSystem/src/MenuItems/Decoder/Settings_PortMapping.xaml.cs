@@ -333,11 +333,11 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 return;
             }
 
-            // Clicking the lit port again deselects it and switches its output off.
+            // Clicking the lit port again switches its output off and then deselects it.
             if (ib.ID == SelectedPort)
             {
-                SelectedPort = default;
                 SelectedPWM = 0;
+                SelectedPort = default;
                 return;
             }
 
