@@ -143,10 +143,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 {
                     for (int n = 0; n < 4; n++)
                     {
-                        // Only PWM[0..2] are cleared here; PWM[3] keeps its value.
                         UserData.CarLights[i].LED[n].PWM[0] = 0;
                         UserData.CarLights[i].LED[n].PWM[1] = 0;
                         UserData.CarLights[i].LED[n].PWM[2] = 0;
+                        UserData.CarLights[i].LED[n].PWM[3] = 0;
                         UserData.CarLights[i].LED[n].Fade[0] = 0;
                         UserData.CarLights[i].LED[n].Fade[1] = 0;
                     }
