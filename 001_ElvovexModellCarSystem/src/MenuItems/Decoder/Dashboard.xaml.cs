@@ -518,11 +518,12 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 {
                     try
                     {
-                        // Failures here, including no selected car, are swallowed and give no
-                        // feedback.
+                        // A file that cannot be written is reported, as the garage's export does;
+                        // an exception, such as no selected car, is swallowed.
                         var carSettings = CarSystem.Garage.SelectedCar.Settings;
 
-                        StorageManager.ExportCarSettings(saveFileDialog.FileName, carSettings);
+                        if (!StorageManager.ExportCarSettings(saveFileDialog.FileName, carSettings))
+                            MessageBox.Show("Save failed");
                     }
                     catch { }
                 }
