@@ -544,9 +544,9 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
                         if (carSettings != null)
                         {
-                            // Any exception from reading the file, or from SelectedCar being null,
-                            // is swallowed, so a failed import leaves the current settings in
-                            // place with no message.
+                            // An exception, such as SelectedCar being null, is swallowed, so it
+                            // leaves the current settings in place with no message; a file that
+                            // cannot be read is reported.
                             CarSystem.Garage.SelectedCar.Settings = carSettings;
                             CarSystem.Garage.SaveCarSettings();
 
@@ -556,6 +556,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                             Unload();
                             Load();
                         }
+                        else
+                            MessageBox.Show("Import failed");
                     }
                     catch { }
                 }
