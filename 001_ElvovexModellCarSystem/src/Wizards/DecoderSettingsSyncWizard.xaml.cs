@@ -312,16 +312,16 @@ namespace _Elvovex_Modell__Car_System.Wizards
                         // The lambda captures the loop variable i, which is safe here only because
                         // each task is awaited before i changes. The work runs off the UI thread,
                         // so SetIcon must marshal its UI updates through the Dispatcher.
-                        Success = await Task.Run<bool>(() =>
+                        Success = await Task.Run<bool>(async () =>
                         {
-                            Task.Delay(200);
+                            await Task.Delay(200);
                             return ReadSettings(decoder, Settings[i]);
                         });
                         break;
                     case SyncAction.Write:
-                        Success = await Task.Run<bool>(() =>
+                        Success = await Task.Run<bool>(async () =>
                         {
-                            Task.Delay(200);
+                            await Task.Delay(200);
                             return WriteSettings(decoder, Settings[i]);
                         });
                         break;
