@@ -164,7 +164,7 @@ namespace _Elvovex_Modell__Car_System
                 {
                 try
                     {
-                    Ping myPing = new Ping();
+                    using Ping myPing = new Ping();
                     String host = "google.com";
                     byte[] buffer = new byte[32];
                     int timeout = 1000;
