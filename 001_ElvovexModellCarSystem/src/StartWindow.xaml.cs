@@ -393,20 +393,17 @@ namespace _Elvovex_Modell__Car_System
             switch (state)
                 {
                 case IxveTor.Communication.UpdaterState.StartBootloader:
-                    // The ring is shown only while MasterUpdateStep is 0 and hidden only when it
-                    // is above 0. The shared handler thus opens it during the MCU step and closes
-                    // it at the end of the RF step.
-                    if (StartWindowProperties.MasterUpdateStep < 1)
-                        {
-                        Dispatcher.BeginInvoke(
-                            new System.Action(() =>
-                                {
-                                updateIcon.Opacity = 0.15;
-                                updateRing.Visibility = Visibility.Visible;
-                                }
-                            ),
-                            DispatcherPriority.ContextIdle);
-                        }
+                    // The ring is shown at the start of each step and hidden at the end of the RF
+                    // step, or of the MCU step when no RF update follows. When both run, it thus
+                    // stays open from the MCU step to the end of the RF step.
+                    Dispatcher.BeginInvoke(
+                        new System.Action(() =>
+                            {
+                            updateIcon.Opacity = 0.15;
+                            updateRing.Visibility = Visibility.Visible;
+                            }
+                        ),
+                        DispatcherPriority.ContextIdle);
                     // Each step spans 50 percentage points. MCU states map to 0..45 and RF states
                     // to 50..95.
                     StartWindowProperties.ProgressText = ((StartWindowProperties.MasterUpdateStep * 50) + 0).ToString()+ "%";
@@ -437,7 +434,7 @@ namespace _Elvovex_Modell__Car_System
                     break;
                 case IxveTor.Communication.UpdaterState.UpdateComplete:
                     StartWindowProperties.ProgressText = "";
-                    if (StartWindowProperties.MasterUpdateStep > 0)
+                    if (StartWindowProperties.MasterUpdateStep > 0 || CarSystem.Master.RF.Status.OpState != IxveTor.Communication.OpState.UpdatePending)
                         {
                         Dispatcher.BeginInvoke(
                             new System.Action(() =>
