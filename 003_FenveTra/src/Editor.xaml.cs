@@ -629,9 +629,11 @@ namespace FenveTra
 
         private void DeleteLED_Click(object sender, RoutedEventArgs e)
         {
+            // The selection moves to the first cell before the LED count changes, so the refresh
+            // that the change runs keeps the row under LED 0 open for the config panel.
+            SelectedState = new Tuple<int, int>(0, 0);
             // Never goes below one LED.
             ActiveLEDs -= (ActiveLEDs > 1) ? 1 : 0;
-            SelectedState = new Tuple<int, int>(0, 0);
             RefreshSelection();
         }
 
