@@ -273,7 +273,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 // out after 1000 ms, no exception is thrown and test mode is still marked active.
                 Task.Run(() =>
                 {
-                    CarSystem.Master.SetUpdateState(UserData.CarAddress, false, 200);
+                    CarSystem.Master.SetUpdateState(UserData.CarAddress, false, 200).Wait();
                     CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 1, 0, 0);
             }).Wait(1000);
                 TestModeActive = true;
@@ -296,7 +296,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 Task.Run(() =>
                 {
                     CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 0, 0, 0);
-                    CarSystem.Master.SetUpdateState(UserData.CarAddress, true, 200);
+                    CarSystem.Master.SetUpdateState(UserData.CarAddress, true, 200).Wait();
                 }).Wait(1000);
                 TestModeActive = false;
             }
