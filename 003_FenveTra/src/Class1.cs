@@ -1,7 +1,4 @@
 namespace FenveTra {
-    public class EditorStub {
-    }
-
     /// <summary>
     /// These brushes are static readonly and shared by every control that uses them, so mutating
     /// one changes it everywhere it is drawn.
