@@ -571,18 +571,18 @@ namespace FenveTra
             var numericUpDown = sender as NumericUpDown;
             if (numericUpDown != null)
             {
-                var x = 0;
+                var state = 0;
                 if (numericUpDown.Tag is int)
                 {
-                    x = (int)numericUpDown.Tag;
+                    state = (int)numericUpDown.Tag;
                     if (e.NewValue != null && e.NewValue.Value != (e.OldValue ?? 0))
                     {
-                        FxxConfig.StateTimes[x] = (int)e.NewValue.Value;
+                        FxxConfig.StateTimes[state] = (int)e.NewValue.Value;
                         // A state's duration is shared, so it is copied into that state of every
                         // LED, including inactive ones.
                         for (var i = 0; i < FxxConfig.LED.Length; ++i)
                         {
-                            FxxConfig.LED[i].State[x].Duration = FxxConfig.StateTimes[x];
+                            FxxConfig.LED[i].State[state].Duration = FxxConfig.StateTimes[state];
                         }
                         RefreshStateTimes();
                     }
