@@ -212,7 +212,7 @@ namespace IxveTor.Controls.FxxEditor
                 foreach (var categoryKVP in category)
                 {
                     string category_key = categoryKVP.Key;
-                    List<FxxPresetData> arfEffects = categoryKVP.Value;
+                    List<FxxPresetData> categoryPresets = categoryKVP.Value;
 
                     MenuItem category_mi = new MenuItem()
                     {
@@ -220,17 +220,17 @@ namespace IxveTor.Controls.FxxEditor
                         Header = category_key
                     };
 
-                    foreach (var arfEffect in arfEffects)
+                    foreach (var preset in categoryPresets)
                     {
-                        MenuItem arfEffect_mi = new MenuItem()
+                        MenuItem preset_mi = new MenuItem()
                         {
-                            Tag = arfEffect,
-                            Header = arfEffect.Name
+                            Tag = preset,
+                            Header = preset.Name
                         };
 
-                        arfEffect_mi.Click += Preset_Selected;
+                        preset_mi.Click += Preset_Selected;
 
-                        category_mi.Items.Add(arfEffect_mi);
+                        category_mi.Items.Add(preset_mi);
                     }
                     type.Items.Add(category_mi);
                 }
