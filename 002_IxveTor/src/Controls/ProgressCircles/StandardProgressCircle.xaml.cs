@@ -97,15 +97,15 @@ namespace IxveTor.Controls.ProgressCircles
         {
             // With MinVal 0 and MaxVal 100, a value of 25 gives 360 / 100 * 25 = 90 degrees, a
             // quarter of the ring.
-            double tmp = (360 / (MaxVal - MinVal) * (val - MinVal)); // calculate the progress end angle
+            double endAngle = (360 / (MaxVal - MinVal) * (val - MinVal)); // calculate the progress end angle
 
             // setting it between 360 and 0; telling the progress not to go overboard
-            if (tmp > 360)
+            if (endAngle > 360)
                 foregroundArc.EndAngle = 360;
-            else if (tmp < 0)
+            else if (endAngle < 0)
                 foregroundArc.EndAngle = 0;
             else
-                foregroundArc.EndAngle = (double)tmp;
+                foregroundArc.EndAngle = endAngle;
 
 
             // When an icon is set, the text is left as it was, so the icon and the number do not

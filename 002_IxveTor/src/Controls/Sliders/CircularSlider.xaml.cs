@@ -347,9 +347,9 @@ namespace IxveTor.Controls.Sliders
             double fillArc = 360 + (EndAngle - StartAngle);                         //Calculate the filled arc area (StartArc -> EndArc)
             // Adding 360 - StartAngle turns StartAngle into 0 before dividing. Angles in the gap
             // past EndAngle give a ratio above 1, and the check below clamps that to Maximum.
-            double tmp = ((angle + (360 - StartAngle)) % 360) / fillArc;            //make start angle = 0 and divides by the filled arc to get how many percent the angle is
-            double val = Maximum - Minimum;                                         //Value range , Maximum - Minimum
-            double newVal = tmp * val + Minimum;                                    //Get the percentage; value range * the percent divider of the filled arc
+            double ratio = ((angle + (360 - StartAngle)) % 360) / fillArc;          //make start angle = 0 and divides by the filled arc to get how many percent the angle is
+            double range = Maximum - Minimum;                                       //Value range , Maximum - Minimum
+            double newVal = ratio * range + Minimum;                                //Get the percentage; value range * the percent divider of the filled arc
             //limit value
             if (newVal > Maximum)
                 newVal = Maximum;
@@ -375,15 +375,15 @@ namespace IxveTor.Controls.Sliders
             if (value < Minimum)//Prevent undertaking the set minimum value
                 value = Minimum;
 
-            double val = Maximum - Minimum; //Value Range
+            double range = Maximum - Minimum; //Value Range
             // The thumb width is taken off the usable arc so that the thumb's end lands on
             // EndAngle at Maximum. With the defaults and a value of 255: (270 - 4) / 255 * 255 +
             // 225 = 491, so the thumb ends at 495, which is 135 on the circle.
-            double tmp = ((360 + (EndAngle - StartAngle)) - ThumbWidth) / val * (value - Minimum) + StartAngle; //Bit complex here... But it works
+            double thumbStart = ((360 + (EndAngle - StartAngle)) - ThumbWidth) / range * (value - Minimum) + StartAngle; //Bit complex here... But it works
 
 
-            thumb.StartAngle = tmp;             //thumb start angle
-            thumb.EndAngle = tmp + ThumbWidth;  //thumb end angle
+            thumb.StartAngle = thumbStart;      //thumb start angle
+            thumb.EndAngle = thumbStart + ThumbWidth; //thumb end angle
 
             fill.StartAngle = StartAngle;       //progress fill start angle (no need to change, just sets it to StartAngle, extra)
             // The fill follows the thumb's end, so the thumb always sits at the tip of the filled
