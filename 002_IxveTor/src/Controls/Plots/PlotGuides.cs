@@ -31,7 +31,7 @@ namespace IxveTor.Controls.Plots
         private void Setup()
         {
             var ticksLists = new List<double>[2];
-            double lh = 0, lv = 0, lx1 = 0, lx2 = 0;
+            double x1 = 0, x2 = 0, y1 = 0, y2 = 0;
             switch (Orientation)
             {
                 case PlotGuideOrientation.Horizontal:
@@ -58,19 +58,19 @@ namespace IxveTor.Controls.Plots
                     switch (Orientation)
                     {
                         case PlotGuideOrientation.Horizontal:
-                            lh = 0;
+                            x1 = 0;
                             // Horizontal lines run across the full grid width at the tick's offset
                             // from the top. Vertical lines run the full height at the tick's
                             // offset from the left.
-                            lv = PlotGrid.Width;
-                            lx1 = Plot.GetMargin(Config, PlotAxisOrientation.Left, ticksLists[type][n]);
-                            lx2 = lx1;
+                            x2 = PlotGrid.Width;
+                            y1 = Plot.GetMargin(Config, PlotAxisOrientation.Left, ticksLists[type][n]);
+                            y2 = y1;
                             break;
                         case PlotGuideOrientation.Vertical:
-                            lh = Plot.GetMargin(Config, PlotAxisOrientation.Top, ticksLists[type][n]);
-                            lv = lh;
-                            lx1 = 0;
-                            lx2 = PlotGrid.Height;
+                            x1 = Plot.GetMargin(Config, PlotAxisOrientation.Top, ticksLists[type][n]);
+                            x2 = x1;
+                            y1 = 0;
+                            y2 = PlotGrid.Height;
                             break;
                     }
 
@@ -78,10 +78,10 @@ namespace IxveTor.Controls.Plots
                     {
                         Stroke = type == 0 ? Config.Appearance.MajorGuideBrush : Config.Appearance.MinorGuideBrush,
                         StrokeThickness = type == 0 ? Config.Layout.MajorGuideThickness : Config.Layout.MinorGuideThickness,
-                        X1 = lh,
-                        X2 = lv,
-                        Y1 = lx1,
-                        Y2 = lx2,
+                        X1 = x1,
+                        X2 = x2,
+                        Y1 = y1,
+                        Y2 = y2,
                         SnapsToDevicePixels = true
                     };
                     // Z-index 0 keeps the guide lines beneath the other content added to the grid.
