@@ -249,8 +249,7 @@ namespace IxveTor.Controls.XYPlot
             {
                 // Inverse of the setter: as long as ActualWidth is unchanged, reading back returns
                 // the value that was set.
-                Point ToolTipEdge = new System.Windows.Point((this.ToolTip.Margin.Left + (this.ToolTip.ActualWidth / 2)), this.ToolTip.Margin.Top - 10);
-                return ToolTipEdge;
+                return new System.Windows.Point((this.ToolTip.Margin.Left + (this.ToolTip.ActualWidth / 2)), this.ToolTip.Margin.Top - 10);
             }
             set
             {
@@ -259,9 +258,9 @@ namespace IxveTor.Controls.XYPlot
                 // width 60 give left 70; Y = 40 gives top 50.
                 this.ToolTip.UpdateLayout();
 
-                double a = value.X - (this.ToolTip.ActualWidth / 2);
-                double b = value.Y + 10;
-                this.ToolTip.Margin = new Thickness(a, b, 0, 0);
+                double left = value.X - (this.ToolTip.ActualWidth / 2);
+                double top = value.Y + 10;
+                this.ToolTip.Margin = new Thickness(left, top, 0, 0);
             }
         }
 
