@@ -273,8 +273,7 @@ namespace IxveTor.Controls.Plots
                     // The bound config is cloned and the clone replaces it, so later changes stay
                     // on this control and do not reach the shared source. Rebinding PlotConfig
                     // afterwards is ignored, because ConfigReady is already set.
-                    var config = PlotConfig.Clone();
-                    PlotConfig = config;
+                    PlotConfig = PlotConfig.Clone();
                     PlotConfig.PlotCanvas = plotCanvas;
                     ConfigReady = true;
                 }
