@@ -119,10 +119,10 @@ namespace IxveTor.Controls.FxxEditor
             for (int i = 0; i < points; i++)
             {
                 // Calculate percentage
-                double x = ((double)pwmPoints[i].X / (double)ledState.Duration);    // x / ledState.Duration
+                double x = (pwmPoints[i].X / (double)ledState.Duration);    // x / ledState.Duration
                 // Normalise to 0..1, e.g. X = 50 with Duration 200 gives 0.25, and Y = 255 gives
                 // 1.0.
-                double y = ((double)pwmPoints[i].Y / 255.0);        // y / 255
+                double y = (pwmPoints[i].Y / 255.0);        // y / 255
 
                 PlotPoint point = new PlotPoint(PlotConfig.Standard.Point, i.ToString(), x, y);
                 this.plot.AddPoint(point);
