@@ -48,46 +48,46 @@ namespace IxveTor.Controls.FxxEditor
             {
                 points[i] = new Point();
             }
-            List<int> p = new List<int>(), v = new List<int>();
+            List<int> times = new List<int>(), levels = new List<int>();
             switch (ledState.Sequence)
             {
                 case StateSequence.On:
                     {
-                        p.Add(0);
-                        v.Add(pwm_On);
-                        p.Add(ledState.Duration);
-                        v.Add(pwm_On);
+                        times.Add(0);
+                        levels.Add(pwm_On);
+                        times.Add(ledState.Duration);
+                        levels.Add(pwm_On);
                         break;
                     }
                 case StateSequence.Off:
                     {
-                        p.Add(0);
-                        v.Add(pwm_Off);
-                        p.Add(ledState.Duration);
-                        v.Add(pwm_Off);
+                        times.Add(0);
+                        levels.Add(pwm_Off);
+                        times.Add(ledState.Duration);
+                        levels.Add(pwm_Off);
                         break;
                     }
                 case StateSequence.Rise:
                     {
-                        p.Add(0);
-                        v.Add(pwm_Off);
-                        p.Add(ledState.Duration);
-                        v.Add(pwm_On);
+                        times.Add(0);
+                        levels.Add(pwm_Off);
+                        times.Add(ledState.Duration);
+                        levels.Add(pwm_On);
                         break;
                     }
                 case StateSequence.Fall:
                     {
-                        p.Add(0);
-                        v.Add(pwm_On);
-                        p.Add(ledState.Duration);
-                        v.Add(pwm_Off);
+                        times.Add(0);
+                        levels.Add(pwm_On);
+                        times.Add(ledState.Duration);
+                        levels.Add(pwm_Off);
                         break;
                     }
             }
-            for (int i = 0; i < p.Count; i++)
+            for (int i = 0; i < times.Count; i++)
             {
-                points[i].X = p[i];
-                points[i].Y = v[i];
+                points[i].X = times[i];
+                points[i].Y = levels[i];
             }
             return points;
         }
