@@ -52,14 +52,14 @@ namespace IxveTor.Controls.Plots
         /// <summary>
         /// Size follows the TextBlock font and current UI culture; the brush has no effect on it.
         /// </summary>
-        public static Size GetTextBlockDimensions(string candidate, System.Windows.Controls.TextBlock textBox)
+        public static Size GetTextBlockDimensions(string candidate, System.Windows.Controls.TextBlock textBlock)
         {
             FormattedText AxisLabelFormatted = new FormattedText(
                     candidate,
                     System.Globalization.CultureInfo.CurrentUICulture,
                     FlowDirection.LeftToRight,
-                    new Typeface(textBox.FontFamily, textBox.FontStyle, textBox.FontWeight, textBox.FontStretch),
-                    textBox.FontSize,
+                    new Typeface(textBlock.FontFamily, textBlock.FontStyle, textBlock.FontWeight, textBlock.FontStretch),
+                    textBlock.FontSize,
                     Brushes.White);
             return new Size(AxisLabelFormatted.Width, AxisLabelFormatted.Height);
         }
