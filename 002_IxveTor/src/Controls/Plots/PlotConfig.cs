@@ -25,14 +25,14 @@ namespace IxveTor.Controls.Plots
             // copy's array leaves this instance unchanged.
             string[] majorLabels = null;
             if (MajorLabels != null) majorLabels = (string[])MajorLabels.Clone();
-            string[] minorLables = null;
-            if (MinorLabels != null) minorLables = (string[])MinorLabels.Clone();
+            string[] minorLabels = null;
+            if (MinorLabels != null) minorLabels = (string[])MinorLabels.Clone();
 
             return new PlotConfig_Axis
             {
                 Name = this.Name,
                 MajorLabels = majorLabels,
-                MinorLabels = minorLables
+                MinorLabels = minorLabels
             };
         } //Clone()
     } //PlotConfig_Axis
