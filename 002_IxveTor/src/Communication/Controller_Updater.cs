@@ -83,14 +83,14 @@ namespace IxveTor.Communication
                 page[3] = pageData[pos + 3];
 
                 // Retry up to 3 times.
-                var udpSize = 0;
+                var attempts = 0;
                 var result = false;
                 // One try plus up to three retries makes four attempts in total.
                 do
                 {
                     result = Target.Programming.AppWriteWord(offset, page);
-                    udpSize++;
-                } while (!result && (udpSize < 4));
+                    attempts++;
+                } while (!result && (attempts < 4));
 
                 // Evaluate result.
                 if (!result) return UpdaterResult.WriteError;
