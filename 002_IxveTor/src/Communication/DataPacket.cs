@@ -53,7 +53,7 @@ namespace IxveTor.Communication
             Options = buffer[6];
             // Bit 15 of the destination flags an ACK. It is cleared from both addresses
             // afterwards.
-            IsACK = (DestAddress & 0x8000) != 0 && ((DestAddress & 0x8000) != 0);
+            IsACK = (DestAddress & 0x8000) != 0;
             DestAddress &= 0x7fff;
             SrcAddress &= 0x7fff;
 
