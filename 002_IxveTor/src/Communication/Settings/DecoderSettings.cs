@@ -455,26 +455,26 @@ namespace IxveTor.Communication.Settings
 
 		private static bool Write_General(Controller_DEC decoder, CarData_Settings_General writeData)
 		{
-			char[] wc00 = new char[64];
+			char[] paddedText = new char[64];
 			// The name is copied into a zeroed 64-char buffer so that unused tail chunks are sent
 			// as NULs. A name longer than 64 is cut to 64.
-			System.Array.Copy(writeData.Name.ToArray(), wc00, Math.Min(writeData.Name.Length, wc00.Length));
+			System.Array.Copy(writeData.Name.ToArray(), paddedText, Math.Min(writeData.Name.Length, paddedText.Length));
 
 		   	for (int i=0; i<8; i++) {
 			   	char[] buffer = new char[8];
-				System.Array.Copy(wc00, i*8, buffer, 0, 8);
+				System.Array.Copy(paddedText, i*8, buffer, 0, 8);
 
 				if (decoder.Settings.Customization_Name(DataDir.Set, i, buffer) == null)
 					return false;
 			}
 
 			
-			wc00 = new char[128];
-			System.Array.Copy(writeData.Description.ToArray(), wc00, Math.Min(writeData.Description.Length, wc00.Length));
+			paddedText = new char[128];
+			System.Array.Copy(writeData.Description.ToArray(), paddedText, Math.Min(writeData.Description.Length, paddedText.Length));
 
 		   	for (int i=0; i<16; i++) {
 				char[] buffer = new char[8];
-				System.Array.Copy(wc00, i*8, buffer, 0, 8);
+				System.Array.Copy(paddedText, i*8, buffer, 0, 8);
 
 				if (decoder.Settings.Customization_Description(DataDir.Set, i, buffer) == null)
 					return false;
@@ -489,12 +489,12 @@ namespace IxveTor.Communication.Settings
 				return false;
 
 
-			wc00 = new char[64];
-			System.Array.Copy(writeData.IconName.ToArray(), wc00, writeData.IconName.Length);
+			paddedText = new char[64];
+			System.Array.Copy(writeData.IconName.ToArray(), paddedText, writeData.IconName.Length);
 
 		   	for (int i=0; i<8; i++) {
 			   	char[] buffer = new char[8];
-				System.Array.Copy(wc00, i*8, buffer, 0, 8);
+				System.Array.Copy(paddedText, i*8, buffer, 0, 8);
 
 				if (decoder.Settings.Customization_Icon(DataDir.Set, i, buffer) == null)
 					return false;
@@ -511,12 +511,12 @@ namespace IxveTor.Communication.Settings
 		private static bool Write_PortMapping(Controller_DEC decoder, CarData_Settings_PortMapping[] writeData)
 		{
 			for (int iPort=0; iPort<16; iPort++) {
-				char[] wc00 = new char[48];
-				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, Math.Min(writeData[iPort].Caption.Length, wc00.Length));
+				char[] paddedText = new char[48];
+				System.Array.Copy(writeData[iPort].Caption.ToArray(), paddedText, Math.Min(writeData[iPort].Caption.Length, paddedText.Length));
 
 			   	for (int i=0; i<8; i++) {
 					char[] buffer = new char[6];
-					System.Array.Copy(wc00, i*6, buffer, 0, 6);
+					System.Array.Copy(paddedText, i*6, buffer, 0, 6);
 
 					if (decoder.Settings.Customization_Ports(DataDir.Set, iPort, i, buffer) == null)
 						return false;
@@ -661,12 +661,12 @@ namespace IxveTor.Communication.Settings
 			byte[] recv;
 
 			for (int i=0; i<24; i++) {
-				char[] wc00 = new char[36];
-				System.Array.Copy(writeData[i].Name.ToArray(), wc00, Math.Min(writeData[i].Name.Length, wc00.Length));
+				char[] paddedText = new char[36];
+				System.Array.Copy(writeData[i].Name.ToArray(), paddedText, Math.Min(writeData[i].Name.Length, paddedText.Length));
 
 				for (int j=0; j<6; j++) {
 					char[] buffer = new char[6];
-					System.Array.Copy(wc00, j*6, buffer, 0, 6);
+					System.Array.Copy(paddedText, j*6, buffer, 0, 6);
 
 					recv = decoder.Settings.Customization_FXX(DataDir.Set, i, j, buffer);
 					if (recv == null) return false;
@@ -772,12 +772,12 @@ namespace IxveTor.Communication.Settings
 		private static bool Write_PortMappingE(Controller_DEC decoder, CarData_Settings_PortMappingE[] writeData)
 		{
 			for (int iPort=0; iPort<8; iPort++) {
-				char[] wc00 = new char[16];
-				System.Array.Copy(writeData[iPort].Caption.ToArray(), wc00, Math.Min(writeData[iPort].Caption.Length, wc00.Length));
+				char[] paddedText = new char[16];
+				System.Array.Copy(writeData[iPort].Caption.ToArray(), paddedText, Math.Min(writeData[iPort].Caption.Length, paddedText.Length));
 
 			   	for (int i=0; i<2; i++) {
 					char[] buffer = new char[8];
-					System.Array.Copy(wc00, i*8, buffer, 0, 8);
+					System.Array.Copy(paddedText, i*8, buffer, 0, 8);
 
 					if (decoder.Settings.Customization_PortsE(DataDir.Set, iPort, i, buffer) == null)
 						return false;
