@@ -738,13 +738,13 @@ namespace IxveTor.Communication.Settings
 					}
 
 
-					var temp = new CarData_Settings_FxxConfig_LED[writeData[i].ActiveLEDs];
+					var leds = new CarData_Settings_FxxConfig_LED[writeData[i].ActiveLEDs];
 					for (int j=0; j<writeData[i].ActiveLEDs; j++)
-						temp[j] = writeData[i].LED[j].Clone();
+						leds[j] = writeData[i].LED[j].Clone();
 
 					// The LEDs are written in ascending port order, the order the port mask gives
 					// them back in when read.
-					temp = temp.OrderBy(x => x.AttachedPort.Value).ToArray();
+					leds = leds.OrderBy(x => x.AttachedPort.Value).ToArray();
 
 					// All eight LED slots are always written, and the unused slots are cleared to
 					// zero so that no stale data remains on the decoder.
@@ -752,9 +752,9 @@ namespace IxveTor.Communication.Settings
 						if (j < writeData[i].ActiveLEDs) {
 							uint sequence = 0;
 							for (int k=0; k<12; k++)
-								sequence |= (uint)temp[j].State[k].Sequence << k*2;
+								sequence |= (uint)leds[j].State[k].Sequence << k*2;
 
-							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, sequence, temp[j].PWM_Off, temp[j].PWM_On);
+							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, sequence, leds[j].PWM_Off, leds[j].PWM_On);
 						} else {
 							recv = decoder.Settings.FXX_LED(DataDir.Set, i, j, 0, 0, 0);
 						}
