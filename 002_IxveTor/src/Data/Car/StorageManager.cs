@@ -146,15 +146,15 @@ namespace IxveTor.Data.Car
         public static int[] GetSavedCars()
         {
             string[] dirs = Directory.GetDirectories(CarFolder);
-            int[] ints = new int[dirs.Length];
+            int[] addresses = new int[dirs.Length];
 
             for (int i = 0; i < dirs.Length; i++)
                 dirs[i] = dirs[i].Replace(CarFolder + Path.DirectorySeparatorChar, "");
 
-            for (int i = 0; i < ints.Length; i++)
-                ints[i] = Convert.ToInt32(dirs[i].Trim(new char[] { '[', ']' }));
+            for (int i = 0; i < addresses.Length; i++)
+                addresses[i] = Convert.ToInt32(dirs[i].Trim(new char[] { '[', ']' }));
 
-            return ints;
+            return addresses;
         }
 
         /// <summary>
