@@ -59,13 +59,13 @@ namespace IxveTor.Communication.Controllers
             if (dataDir == DataDir.Set)
             {
                 // ledMode and brightness are reduced to their low byte; 300 is sent as 44.
-                dataPacket.Data[0] = Convert.ToByte(((int)ledMode << 0) & 0xFF);
+                dataPacket.Data[0] = Convert.ToByte((ledMode << 0) & 0xFF);
 
                 // The 16-bit LED mask is little-endian in Data[1] and Data[2].
                 dataPacket.Data[1] = Convert.ToByte(((int)ledMask >> 0) & 0xFF);
                 dataPacket.Data[2] = Convert.ToByte(((int)ledMask >> 8) & 0xFF);
 
-                dataPacket.Data[3] = Convert.ToByte(((int)brightness << 0) & 0xFF);
+                dataPacket.Data[3] = Convert.ToByte((brightness << 0) & 0xFF);
             }
 
             PortTransfer portTransfer = this.Host.Transfer(dataPacket, Protocol.Control.AUX.Timeouts.ServoTest);
