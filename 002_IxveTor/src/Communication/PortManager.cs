@@ -352,8 +352,6 @@ namespace IxveTor.Communication
         public static string GetPort(string interfaceName)
         {
 
-            string _comport = string.Empty;
-
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
                               "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\"");
 
@@ -369,7 +367,7 @@ namespace IxveTor.Communication
                     }
                 }
             }
-            return _comport;
+            return string.Empty;
         }
     }
 }
