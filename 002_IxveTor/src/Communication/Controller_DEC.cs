@@ -41,8 +41,8 @@ namespace IxveTor.Communication
             byte type = Protocol.Settings.Load;
             // For these three commands the block selector goes in the flags position of the
             // packet. They use no Data bytes, and the ACK is discarded.
-            byte data = Convert.ToByte(settings);
-            this.Host.Transfer(new DataPacket(group, type, data, this.Host.Address), Protocol.Settings.DEC.Timeouts.Load);
+            byte flags = Convert.ToByte(settings);
+            this.Host.Transfer(new DataPacket(group, type, flags, this.Host.Address), Protocol.Settings.DEC.Timeouts.Load);
         }
         /// <summary>
         /// Save settings permanently
@@ -51,8 +51,8 @@ namespace IxveTor.Communication
         {
             byte group = Protocol.CommandGroups.Settings;
             byte type = Protocol.Settings.Save;
-            byte data = Convert.ToByte(settings);
-            this.Host.Transfer(new DataPacket(group, type, data, this.Host.Address), Protocol.Settings.DEC.Timeouts.Save);
+            byte flags = Convert.ToByte(settings);
+            this.Host.Transfer(new DataPacket(group, type, flags, this.Host.Address), Protocol.Settings.DEC.Timeouts.Save);
         }
         /// <summary>
         /// Reset current settings to defauts
@@ -61,8 +61,8 @@ namespace IxveTor.Communication
         {
             byte group = Protocol.CommandGroups.Settings;
             byte type = Protocol.Settings.Reset;
-            byte data = Convert.ToByte(settings);
-            this.Host.Transfer(new DataPacket(group, type, data, this.Host.Address), Protocol.Settings.DEC.Timeouts.Reset);
+            byte flags = Convert.ToByte(settings);
+            this.Host.Transfer(new DataPacket(group, type, flags, this.Host.Address), Protocol.Settings.DEC.Timeouts.Reset);
         }
         /// <summary>
         /// Get/Set the DCC address/offset used for mapping
