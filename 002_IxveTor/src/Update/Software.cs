@@ -62,11 +62,9 @@ namespace IxveTor.Update
 				{
 					byte[] buffer = new byte[10240];
 					int read;
-					int total = 0;
 					while ((read = responseStream.Read(buffer, 0, buffer.Length)) > 0)
 					{
 						fileStream.Write(buffer, 0, read);
-						total += read;
 					}
 
 				}
