@@ -214,16 +214,16 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
                     // The address can only be changed while the decoder is online and connected.
                     // An offline car does nothing here.
-                    AddressChangeWizard wizardA = new AddressChangeWizard(car)
+                    AddressChangeWizard wizard = new AddressChangeWizard(car)
                     {
                         Owner = CarSystem.UI.MainWindow,
                     };
 
                     CarSystem.UI.MainWindow.OverlayEnabled = true;
-                    wizardA.ShowDialog();
+                    wizard.ShowDialog();
                     CarSystem.UI.MainWindow.OverlayEnabled = false;
 
-                    if (wizardA.NewAddress != null) //set new address
+                    if (wizard.NewAddress != null) //set new address
                     {
                         CarSystem.UI.MainWindow.OverlayEnabled = true;
 
@@ -234,7 +234,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                         await Task.Run(() =>
                         {
                             //New address
-                            ushort newAddress = (ushort)wizardA.NewAddress.Value;                                  
+                            ushort newAddress = (ushort)wizard.NewAddress.Value;                                  
 
                             CarSystem.Master.SetSupervisor(false);
 
@@ -254,18 +254,18 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                             CarSystem.Master.DisconnectDecoder(carAddress);
 
                             //Establish new connection
-                            CarSystem.Master.ConnectDecoder((int)newAddress);
+                            CarSystem.Master.ConnectDecoder(newAddress);
                             //initialize
-                            CarSystem.Master.Decoder[(int)newAddress].Initialize();
+                            CarSystem.Master.Decoder[newAddress].Initialize();
 
                             //Change carAddress
-                            CarSystem.Garage.ChangeAddress(carAddress, wizardA.NewAddress.Value);
+                            CarSystem.Garage.ChangeAddress(carAddress, wizard.NewAddress.Value);
 
                             //remove tile from dic & add for new addr
                             Dispatcher.Invoke(() => ChangeTileAddress(carAddress, newAddress));
 
                             // Store decoders
-                            CarSystem.Master.AddGarageCar((int)newAddress);
+                            CarSystem.Master.AddGarageCar(newAddress);
                             CarSystem.Master.SaveGarageCars();
 
                             CarSystem.Master.SetSupervisor(true);
@@ -306,13 +306,13 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     }
                     else
                     {
-                        Window uw = new DecoderUpdateWizard(car)
+                        Window wizard = new DecoderUpdateWizard(car)
                         {
                             Owner = CarSystem.UI.MainWindow,
                         };
 
                         CarSystem.UI.MainWindow.OverlayEnabled = true;
-                        uw.ShowDialog();
+                        wizard.ShowDialog();
                         CarSystem.UI.MainWindow.OverlayEnabled = false;
                     }
                 }
@@ -353,17 +353,17 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
         private void OpenUpdateDialog(CarData carData)
         {
-            Window uw = new DecoderUpdateWizard(carData)
+            DecoderUpdateWizard wizard = new DecoderUpdateWizard(carData)
             {
                 Owner = CarSystem.UI.MainWindow,
             };
 
             CarSystem.UI.MainWindow.OverlayEnabled = true;
-            uw.ShowDialog();
+            wizard.ShowDialog();
 
             // When the updater reports that the decoder exists, the tile is switched back to
             // Ready.
-            if (((DecoderUpdateWizard)uw).UpdaterResult == UpdaterResult.Info_DecoderExists)
+            if (wizard.UpdaterResult == UpdaterResult.Info_DecoderExists)
             {
                 var tile = GetTile(carData.Address);
                 if (tile != null)
@@ -460,7 +460,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     }                    
                 }
 
-                Window wizard = new CarActionWizard(car)
+                CarActionWizard wizard = new CarActionWizard(car)
                 {
                     Owner = CarSystem.UI.MainWindow,
                 };
@@ -469,7 +469,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                 wizard.ShowDialog();
                 CarSystem.UI.MainWindow.OverlayEnabled = false;
 
-                switch (((CarActionWizard)wizard).CloseAction)
+                switch (wizard.CloseAction)
                 {
                     case CarActionWizard.Actions.Export:
                         SaveFileDialog saveFileDialog = new SaveFileDialog
@@ -480,10 +480,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                         };
 
                         CarSystem.UI.MainWindow.OverlayEnabled = true;
-                        bool fsd = saveFileDialog.ShowDialog(CarSystem.UI.MainWindow) == true;
+                        bool fileChosen = saveFileDialog.ShowDialog(CarSystem.UI.MainWindow) == true;
                         CarSystem.UI.MainWindow.OverlayEnabled = false;
 
-                        if (fsd && !car.ExportSettings(saveFileDialog.FileName))
+                        if (fileChosen && !car.ExportSettings(saveFileDialog.FileName))
                             MessageBox.Show("Save failed");
                     break;
 
