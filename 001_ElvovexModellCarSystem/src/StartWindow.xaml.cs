@@ -246,28 +246,28 @@ namespace _Elvovex_Modell__Car_System
                         return (CarSystem.Master.MCU.General.StartBootloader(1));
                         }
                     );
-                    IxveTor.Communication.ControllerInit RF_OK = await Task.Run(() =>
+                    IxveTor.Communication.ControllerInit RF_Init = await Task.Run(() =>
                        {
                        return (CarSystem.Master.RF.Initialize());
                        }
                     );
 
-                     IxveTor.Communication.ControllerInit MCU_OK = await Task.Run(()=>
+                     IxveTor.Communication.ControllerInit MCU_Init = await Task.Run(()=>
                         {
                         return (CarSystem.Master.MCU.Initialize());
                         }
                     );
                     // The unit counts as operational only if neither controller reports None or
                     // Bootblock. Otherwise the program exits after the dialog.
-                    MasterOperational = (MCU_OK != IxveTor.Communication.ControllerInit.None) 
-                    && (RF_OK != IxveTor.Communication.ControllerInit.None)
-                    && (MCU_OK != IxveTor.Communication.ControllerInit.Bootblock)
-                    && (RF_OK != IxveTor.Communication.ControllerInit.Bootblock);
+                    MasterOperational = (MCU_Init != IxveTor.Communication.ControllerInit.None) 
+                    && (RF_Init != IxveTor.Communication.ControllerInit.None)
+                    && (MCU_Init != IxveTor.Communication.ControllerInit.Bootblock)
+                    && (RF_Init != IxveTor.Communication.ControllerInit.Bootblock);
                     
                     
                     if(!MasterOperational)
                         {
-                        ControlButton button2 = OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S5_MasterInit")));
+                        OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S5_MasterInit")));
                         System.Environment.Exit(0);
                         }
                     }
@@ -301,16 +301,14 @@ namespace _Elvovex_Modell__Car_System
                 IxveTor.Communication.Controller_Updater MCU_Updater = new IxveTor.Communication.Controller_Updater(CarSystem.Master.MCU);
                 MCU_Updater.UpdaterStateChanged += Updater_UpdaterStateChanged;
 
-                IxveTor.Communication.UpdaterResult rslt = await Task.Run(() =>
+                IxveTor.Communication.UpdaterResult result = await Task.Run(() =>
                     {
-                    IxveTor.Communication.UpdaterResult r =MCU_Updater.Run();
-             
-                    return (r);
+                    return (MCU_Updater.Run());
                     }
                 );
-                if(rslt != IxveTor.Communication.UpdaterResult.UpdateComplete)
+                if(result != IxveTor.Communication.UpdaterResult.UpdateComplete)
                     {
-                    ControlButton button2 = OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S6_UpdateFailed")));
+                    OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S6_UpdateFailed")));
                     System.Environment.Exit(0);
                     }
                 }
@@ -324,16 +322,14 @@ namespace _Elvovex_Modell__Car_System
                 IxveTor.Communication.Controller_Updater RF_Updater = new IxveTor.Communication.Controller_Updater(CarSystem.Master.RF);
                 RF_Updater.UpdaterStateChanged += Updater_UpdaterStateChanged;
 
-                IxveTor.Communication.UpdaterResult rslt = await Task.Run(() =>
+                IxveTor.Communication.UpdaterResult result = await Task.Run(() =>
                     {
-                    IxveTor.Communication.UpdaterResult r = RF_Updater.Run();
-
-                    return (r);
+                    return (RF_Updater.Run());
                     }
                 );
-                if (rslt != IxveTor.Communication.UpdaterResult.UpdateComplete)
+                if (result != IxveTor.Communication.UpdaterResult.UpdateComplete)
                     {
-                    ControlButton button2 = OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S6_UpdateFailed")));
+                    OverlayDialog.Display(this, (OverlayDialogConfig)(TryFindResource("StartWindow_ErrorDialog_S6_UpdateFailed")));
                     System.Environment.Exit(0);
                     }
                 }
