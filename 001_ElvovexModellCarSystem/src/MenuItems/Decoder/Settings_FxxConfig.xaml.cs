@@ -333,7 +333,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
             if (!tbFrequency.Value.HasValue)
                 return;
-            SelectedFxxConfig.LightFrequency = (double)tbFrequency.Value.Value;
+            SelectedFxxConfig.LightFrequency = tbFrequency.Value.Value;
         }
 
         private void IOPort_SelectionChanged (object sender, SelectionChangedEventArgs e)
@@ -372,7 +372,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 return;
             // Stores the servo value shifted up by 180, the inverse of the offset removed when the
             // key is shown.
-            SelectedFxxConfig.IOValue = (ushort)((double?)(tbIOPWM.Value + 180)).Value;
+            SelectedFxxConfig.IOValue = (ushort)(tbIOPWM.Value + 180).Value;
         }
         /// <summary>
         /// Radio button tags pick off (0x0000), on (0xFFFF) or servo, which starts at 180 so it
