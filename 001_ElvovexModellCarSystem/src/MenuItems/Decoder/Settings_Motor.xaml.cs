@@ -80,15 +80,15 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             MotorSettings = new Settings_Motor_GeneralSettings();
             gbMotorGeneral.DataContext = MotorSettings;
 
-            CarData lCar = CarSystem.Garage.SelectedCar;
+            CarData selectedCar = CarSystem.Garage.SelectedCar;
 
             UserData = new Settings_Motor_UserData()
             {
-                CarAddress = lCar.Address,
-                MotorCharacteristics = lCar.Settings.MotorCharacteristics.Clone(),
-                MotorMapping = lCar.Settings.MotorMapping.Clone(),
-                MotorProfile = lCar.Settings.MotorProfile.Clone(),
-                GeneralSettings = lCar.Settings.General.Clone()
+                CarAddress = selectedCar.Address,
+                MotorCharacteristics = selectedCar.Settings.MotorCharacteristics.Clone(),
+                MotorMapping = selectedCar.Settings.MotorMapping.Clone(),
+                MotorProfile = selectedCar.Settings.MotorProfile.Clone(),
+                GeneralSettings = selectedCar.Settings.General.Clone()
             };
 
             Forwards.Clear();
