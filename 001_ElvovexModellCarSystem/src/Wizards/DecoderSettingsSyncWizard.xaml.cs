@@ -132,7 +132,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
         /// This overload is for a single step. It wraps the setting and the action into one-element
         /// arrays, so the Loaded handler handles both constructors the same way.
         /// </summary>
-        public DecoderSettingsSyncWizard(CarData carData, CarSettings settings, SyncAction actions)
+        public DecoderSettingsSyncWizard(CarData carData, CarSettings settings, SyncAction action)
         {
             InitializeComponent();
             CarData = carData;
@@ -140,7 +140,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
             // Loaded handler is reached.
             header.Header = CarData.Settings.General.Name;
             Settings = new CarSettings[] { settings };
-            Actions = new SyncAction[] { actions };
+            Actions = new SyncAction[] { action };
             StartAnimation();
         }
         public DecoderSettingsSyncWizard(CarData carData, CarSettings[] settings, SyncAction[] actions)
