@@ -157,13 +157,13 @@ namespace _Elvovex_Modell__Car_System.Wizards
             if (CarData.Settings.General == null) return;
 
             // The Windows Forms file dialog is disposed by the using block after it returns.
-            using (System.Windows.Forms.OpenFileDialog sfd = new System.Windows.Forms.OpenFileDialog())
+            using (System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog())
             {
-                sfd.Filter = (string)TryFindResource("AddCarWizard_IconSelection_FileFilter");
-                if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                openFileDialog.Filter = (string)TryFindResource("AddCarWizard_IconSelection_FileFilter");
+                if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     // Holen Sie sich den eingebetteten Dateinamen des Symbols
-                    CarData.Settings.General.IconName = StorageManager.Icons.Add(sfd.FileName);
+                    CarData.Settings.General.IconName = StorageManager.Icons.Add(openFileDialog.FileName);
 
                     // Preview aktualisieren
                     CloseSelection_Click(null, null);
