@@ -212,13 +212,13 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                     {
                         mapVal |= (((ulong)data[pos + 2]) << (pos * 8));
                     }
-                    for (int o = 0; o < 4; o++)
+                    for (int slot = 0; slot < 4; slot++)
                     {
                         // The index is captured in a local per iteration so the dispatched lambda
                         // sees its own slot.
-                        int index = i * 4 + o;
+                        int index = i * 4 + slot;
 
-                        hsiMapping[index] = (int)((mapVal >> (o * 12)) & 0xFFF);
+                        hsiMapping[index] = (int)((mapVal >> (slot * 12)) & 0xFFF);
 
                         Dispatcher.Invoke(() =>
                         {
