@@ -381,14 +381,14 @@ namespace _Elvovex_Modell__Car_System.Wizards
         {
             this.Dispatcher.Invoke(() =>
             {
-                ListBoxItem l = new ListBoxItem();
-                l.Content = name;
-                l.FontSize = 14;
-                l.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), "./Fonts/#Audi Type Screen");
+                ListBoxItem item = new ListBoxItem();
+                item.Content = name;
+                item.FontSize = 14;
+                item.FontFamily = new System.Windows.Media.FontFamily(new Uri("pack://application:,,,/"), "./Fonts/#Audi Type Screen");
                 // The decoder address travels in Tag and is read back as ushort on selection, so
                 // the boxed type must stay ushort.
-                l.Tag = address;
-                foundCars.Items.Add(l);
+                item.Tag = address;
+                foundCars.Items.Add(item);
             });
         }
 

@@ -246,8 +246,8 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 {
                     id = (int)SelectedPort;
                     SetCaption(id, tb.Text);
-                    TextBox tb2 = (TextBox)FindName("tbPort" + id);
-                    tb2.Text = tb.Text;
+                    TextBox portTextBox = (TextBox)FindName("tbPort" + id);
+                    portTextBox.Text = tb.Text;
                 }
             }
             else
