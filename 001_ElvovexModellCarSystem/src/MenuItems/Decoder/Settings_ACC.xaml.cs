@@ -137,7 +137,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         public void Save()
         {
             // UserData in Settings verwursten :)
-            ACCSettingsToUserData();
+            ProfileToUserData();
 
             // --> erst werden die Userdaten (Tabs) --> dann Car/Garage (FxxEditor/Programmer)
 
@@ -172,7 +172,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                     return false;
 
                 // UserData für Car updaten
-                ACCSettingsToUserData();
+                ProfileToUserData();
 
                 // Config mit gespeicherter Config vergleichen
                 return !CarData_Settings_ACC.Compare(UserData.ACCSettings, CarSystem.Garage.SelectedCar.Settings.ACC);
@@ -207,7 +207,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         /// Writes the grid rows back into UserData; expects Load to have run, because Profile and
         /// UserData are null before it.
         /// </summary>
-        private void ACCSettingsToUserData()
+        private void ProfileToUserData()
         {
             for (int i = 0; i < 28; i++)
             {
