@@ -44,7 +44,7 @@ namespace _Elvovex_Modell__Car_System
                 {
                 Garage.Save();
 
-                var success = Master.SyncGarage(Garage.Cars.Keys.ToList());
+                Master.SyncGarage(Garage.Cars.Keys.ToList());
                 await Task.Run(() =>
                     {
                     Master.MCU.General.StartProgram();
