@@ -87,7 +87,6 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             }
         }
 
-        //Settings_Menu_Template
         public void Load()
         {
             CarData currentCar = CarSystem.Garage.SelectedCar;
