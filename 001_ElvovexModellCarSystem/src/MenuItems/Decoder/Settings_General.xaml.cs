@@ -71,24 +71,24 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
 
             iconsView.Items.Clear();
 
-            StackPanel menuItem = new StackPanel() { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
+            StackPanel headerPanel = new StackPanel() { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
 
-            menuItem.Children.Add(new Image() { Source = (BitmapImage)this.FindResource("Icon_FileBlue"), Height = 30, VerticalAlignment = VerticalAlignment.Center });
-            menuItem.Children.Add(new TextBlock() { Text = (string)this.TryFindResource("DecoderSettings_General_CarIcon_Custom"), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
+            headerPanel.Children.Add(new Image() { Source = (BitmapImage)this.FindResource("Icon_FileBlue"), Height = 30, VerticalAlignment = VerticalAlignment.Center });
+            headerPanel.Children.Add(new TextBlock() { Text = (string)this.TryFindResource("DecoderSettings_General_CarIcon_Custom"), VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
 
-            MenuItem main = new MenuItem() { Header = menuItem, Height = 40 };
+            MenuItem main = new MenuItem() { Header = headerPanel, Height = 40 };
             main.Click += this.SelectCustomIcon_Click;
 
             iconsView.Items.Add(main);
 
             foreach (var category in CarIcons.Standard)
             {
-                menuItem = new StackPanel() { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
+                headerPanel = new StackPanel() { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
 
-                menuItem.Children.Add(new Image() { Source = category.Value.First().Value, Height = 30, VerticalAlignment = VerticalAlignment.Center });
-                menuItem.Children.Add(new TextBlock() { Text = category.Key, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
+                headerPanel.Children.Add(new Image() { Source = category.Value.First().Value, Height = 30, VerticalAlignment = VerticalAlignment.Center });
+                headerPanel.Children.Add(new TextBlock() { Text = category.Key, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
 
-                main = new MenuItem() { Header = menuItem, Height = 40 };
+                main = new MenuItem() { Header = headerPanel, Height = 40 };
 
                 foreach (var icon in category.Value)
                 {
