@@ -8,7 +8,7 @@ namespace _Elvovex_Modell__Car_System
     public enum MenuItemNames
     {
         /// <summary>
-        /// The menu item "Fahrzeug รผbersicht"
+        /// The menu item "Fahrzeug übersicht"
         /// </summary>
         Garage = 0,
 
