@@ -188,7 +188,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
         {
             // The car gets copies, so later edits on this page count as pending until the next Save.
             CarSystem.Garage.SelectedCar.Settings.CarLights = UserData.CarLights.Select(light => light.Clone()).ToArray();
-            CarSystem.Garage.SaveCarSettings(IxveTor.Data.Car.CarSettings.Lights);
+            CarSystem.Garage.SaveCarSettings(IxveTor.Data.Car.CarSettings.CarLights);
         }
         public bool SavePending
         {

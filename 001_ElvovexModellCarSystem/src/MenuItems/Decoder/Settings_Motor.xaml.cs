@@ -167,10 +167,10 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             CarSystem.Garage.SelectedCar.Settings.MotorCharacteristics = UserData.MotorCharacteristics.Clone();
             CarSystem.Garage.SelectedCar.Settings.MotorProfile = UserData.MotorProfile.Clone();
             CarSystem.Garage.SelectedCar.Settings.MotorMapping = UserData.MotorMapping.Clone();
-            CarSystem.Garage.SaveCarSettings(CarSettings.Type_General);
-            CarSystem.Garage.SaveCarSettings(CarSettings.Type_MotorCharacteristics);
-            CarSystem.Garage.SaveCarSettings(CarSettings.Type_MotorMapping);
-            CarSystem.Garage.SaveCarSettings(CarSettings.Type_MotorProfile);
+            CarSystem.Garage.SaveCarSettings(CarSettings.General);
+            CarSystem.Garage.SaveCarSettings(CarSettings.MotorCharacteristics);
+            CarSystem.Garage.SaveCarSettings(CarSettings.MotorMapping);
+            CarSystem.Garage.SaveCarSettings(CarSettings.MotorProfile);
         }
 
         /// <summary>

@@ -216,7 +216,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             for (int i = 0; i < UserData.PortMappingE.Length; i++)
                 CarSystem.Garage.SelectedCar.Settings.PortMappingE[i] = UserData.PortMappingE[i].Clone();
 
-            CarSystem.Garage.SaveCarSettings(CarSettings.Port);
+            CarSystem.Garage.SaveCarSettings(CarSettings.PortMapping);
             CarSystem.Garage.SaveCarSettings(CarSettings.PortMappingE);
         }
 

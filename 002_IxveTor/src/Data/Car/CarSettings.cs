@@ -14,11 +14,5 @@ namespace IxveTor.Data.Car
         MotorProfile,
         ACC,
         PortMappingE,
-        Lights = CarLights,
-        Port = PortMapping,
-        Type_General = General,
-        Type_MotorCharacteristics = MotorCharacteristics,
-        Type_MotorMapping = MotorMapping,
-        Type_MotorProfile = MotorProfile,
     }
 }
