@@ -34,7 +34,7 @@ namespace IxveTor.Tests
 
             // The board and decoder calls of the garage's address change, in its order.
             master.Master.DeleteGarageCar(5);
-            decoder.Settings.DCC_Address(DataDir.Upstream, 7);
+            decoder.Settings.DCC_Address(DataDir.Set, 7);
             decoder.Settings.Save(Controller_DEC_Settings.Settings.DCC_Address);
             decoder.General.Reset();
             master.Master.AddGarageCar(7);
@@ -77,15 +77,15 @@ namespace IxveTor.Tests
             Controller_RF_Settings settings = master.Master.RF.Settings;
 
             // As the Master page saves: each record of four car numbers, the mode, then the block.
-            byte[] written = settings.HSI_Mapping(DataDir.Write, 7, 3, 0x123, 0, 4093);
-            settings.HSI_Mode(DataDir.Write, 2);
+            byte[] written = settings.HSI_Mapping(DataDir.Set, 7, 3, 0x123, 0, 4093);
+            settings.HSI_Mode(DataDir.Set, 2);
             settings.Save(Controller_RF_Settings.Settings.HSI_Mapping);
             master.Master.RF.General.Reset();
 
-            byte[] read = settings.HSI_Mapping(DataDir.Read, 7);
+            byte[] read = settings.HSI_Mapping(DataDir.Get, 7);
             Assert.Equal(written.Skip(2), read.Skip(2));
             Assert.Equal(0x123, ((read[3] >> 4) | (read[4] << 4)) & 0xFFF);
-            Assert.Equal(2, settings.HSI_Mode(DataDir.Read)[0]);
+            Assert.Equal(2, settings.HSI_Mode(DataDir.Get)[0]);
         }
     }
 }

@@ -298,7 +298,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 return;
             }
             // Set Decoder In Sync Mode
-            CarSystem.Master.RF.Control.Garage_Car_UpdateState(IxveTor.Communication.DataDir.Write, (UInt16)CarData.Address, false);
+            CarSystem.Master.RF.Control.Garage_Car_UpdateState(IxveTor.Communication.DataDir.Set, (UInt16)CarData.Address, false);
             var decoder = CarSystem.Master.Decoder[CarData.Address];
             Success = false;
             // With an empty Settings array the loop never runs, so Success stays false: the
@@ -341,7 +341,7 @@ namespace _Elvovex_Modell__Car_System.Wizards
                 decoder.General.Reset();
             }
             // Close Sync Mode
-            CarSystem.Master.RF.Control.Garage_Car_UpdateState(IxveTor.Communication.DataDir.Write, (UInt16)CarData.Address, true);
+            CarSystem.Master.RF.Control.Garage_Car_UpdateState(IxveTor.Communication.DataDir.Set, (UInt16)CarData.Address, true);
             // Stop Animation
             statusArc.BeginAnimation(Microsoft.Expression.Shapes.Arc.StartAngleProperty, null);
             statusArc.BeginAnimation(Microsoft.Expression.Shapes.Arc.EndAngleProperty, null);

@@ -90,10 +90,7 @@ namespace IxveTor.Communication
         Bootloader      = 0,
         Application     = 1,
         UpdatePending   = 2,
-        Error           = 3,
-        Ready           = Application,
-        Update          = UpdatePending,
-        Invalid         = Error
+        Error           = 3
     }
 
     /// <summary>
@@ -102,11 +99,7 @@ namespace IxveTor.Communication
     public enum DataDir
     {
         Get = 0,
-        Set = 1,
-        Read = Get,
-        Write = Set,
-        Upstream = Set,
-        MDEC2MGS = Set
+        Set = 1
     }
 
     public enum MotorDir

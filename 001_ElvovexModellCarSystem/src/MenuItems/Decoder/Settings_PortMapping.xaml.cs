@@ -104,7 +104,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
             try
             {
                 if (port < 24)
-                    await Task.Run(() => CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 1, (uint)(1 << port), pwm));
+                    await Task.Run(() => CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.Set, 1, (uint)(1 << port), pwm));
             }
             catch
             {
@@ -274,7 +274,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 Task.Run(() =>
                 {
                     CarSystem.Master.SetUpdateState(UserData.CarAddress, false, 200).Wait();
-                    CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 1, 0, 0);
+                    CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.Set, 1, 0, 0);
             }).Wait(1000);
                 TestModeActive = true;
             }
@@ -295,7 +295,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Decoder
                 // updates are switched back on.
                 Task.Run(() =>
                 {
-                    CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.MDEC2MGS, 0, 0, 0);
+                    CarSystem.Master.Decoder[UserData.CarAddress].Control.PortTest(DataDir.Set, 0, 0, 0);
                     CarSystem.Master.SetUpdateState(UserData.CarAddress, true, 200).Wait();
                 }).Wait(1000);
                 TestModeActive = false;

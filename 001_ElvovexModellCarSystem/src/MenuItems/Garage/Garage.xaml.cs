@@ -242,7 +242,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                             CarSystem.Master.DeleteGarageCar(carAddress);
 
                             //Set new decoder address
-                            CarSystem.Master.Decoder[carAddress].Settings.DCC_Address(DataDir.Upstream, newAddress);                           
+                            CarSystem.Master.Decoder[carAddress].Settings.DCC_Address(DataDir.Set, newAddress);                           
 
                             //Save to decoder
                             CarSystem.Master.Decoder[carAddress].Settings.Save(Controller_DEC_Settings.Settings.DCC_Address);
@@ -300,7 +300,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
                     // A decoder already in update mode is handled by the update dialog, which also
                     // resets the tile when the decoder reports that it exists.
-                    if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.Update)
+                    if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.UpdatePending)
                     {
                         OpenUpdateDialog(car);
                     }
@@ -407,7 +407,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                         CloseDashboard?.Invoke(this);
                 }
 
-                if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.Update)
+                if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.UpdatePending)
                 {
                     OpenUpdateDialog(car);
                 }
@@ -453,7 +453,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     if (!CarSystem.Master.Decoder.ContainsKey(carAddress))
                         return;
 
-                    if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.Update)
+                    if (CarSystem.Master.Decoder[carAddress].Status.OpState == OpState.UpdatePending)
                     {
                         OpenUpdateDialog(car);
                         return;
@@ -524,7 +524,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     CarSystem.Garage.Cars[address].DCC.DirT = 1;
                     CarSystem.Garage.Cars[address].DCC.SpeedT = 0;
 
-                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
                 }
 
                 if (CarSystem.Garage.SelectedAddress != null && CarSystem.Garage.SelectedAddress == address)
@@ -544,7 +544,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
             {
                 CarSystem.Garage.Cars[address].DCC.LightState = !CarSystem.Garage.Cars[address].DCC.LightState;
 
-                CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
 
                 if (CarSystem.Garage.SelectedAddress != null && CarSystem.Garage.SelectedAddress == address)
                     Dispatcher.BeginInvoke(new Action(() => { CarSystem.UI.Decoder.Dashboard.LightState = CarSystem.Garage.Cars[address].DCC.LightState; }),
@@ -620,7 +620,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     // Toggles function bit buttonID. For example, button 3 XORs 0x8. The shift
                     // uses only the low 5 bits of buttonID, so 32 wraps to bit 0.
                     CarSystem.Garage.Cars[address].DCC.Functions ^= 1U << buttonID;
-                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
                 }
 
                 if (CarSystem.Garage.SelectedAddress != null && CarSystem.Garage.SelectedAddress == address)
@@ -644,7 +644,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                 {
                     // Flips between 0 and 1. For example, (1+1)%2 = 0.
                     CarSystem.Garage.Cars[address].DCC.DirT = (CarSystem.Garage.Cars[address].DCC.DirT + 1) % 2;
-                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
                 }
 
                 if (CarSystem.Garage.SelectedAddress != null && CarSystem.Garage.SelectedAddress == address)
@@ -667,7 +667,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                 if (CarSystem.Garage.Contains(address) && CarSystem.Garage.Cars[address].DCC.Override)
                 {
                     CarSystem.Garage.Cars[address].DCC.SpeedT = speedT;
-                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
                 }
 
                 if (CarSystem.Garage.SelectedAddress != null && CarSystem.Garage.SelectedAddress == address)
@@ -696,7 +696,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
 
                 CarSystem.Garage.Cars[address].DCC.SpeedT = 0;
                 CarSystem.Garage.Cars[address].DCC.DirT = 1;
-                CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);                
+                CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);                
             }
         }
         private void Dashboard_ResetButtonClicked(object sender)
@@ -711,7 +711,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     CarSystem.Garage.Cars[address].DCC.DirT = 1;
                     // Reset also clears all function bits, unlike emergency stop.
                     CarSystem.Garage.Cars[address].DCC.Functions = 0;
-                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Upstream, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
+                    CarSystem.Master.RF.Control.Garage_Car_DCC(DataDir.Set, (ushort)address, CarSystem.Garage.Cars[address].DCC.SpeedDirT, CarSystem.Garage.Cars[address].DCC.Functions);
                 }
             }
         }
@@ -921,17 +921,17 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Garage
                     //set state
                     switch (CarSystem.Master.Decoder[carAddress].Status.OpState)
                     {
-                        case IxveTor.Communication.OpState.Invalid:
+                        case IxveTor.Communication.OpState.Error:
                             Dispatcher.BeginInvoke(new Action(() => { tile.Mode = CarTileMode.Invalid; }),
                                                    System.Windows.Threading.DispatcherPriority.Normal);
                             break;
 
-                        case IxveTor.Communication.OpState.Ready:
+                        case IxveTor.Communication.OpState.Application:
                             Dispatcher.BeginInvoke(new Action(() => { tile.Mode = CarTileMode.Ready; }),
                                                    System.Windows.Threading.DispatcherPriority.Normal);
                             break;
 
-                        case IxveTor.Communication.OpState.Update:
+                        case IxveTor.Communication.OpState.UpdatePending:
                             Dispatcher.BeginInvoke(new Action(() => { tile.Mode = CarTileMode.Update; }),
                                                    System.Windows.Threading.DispatcherPriority.Normal);
                             break;

@@ -200,7 +200,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
 
             for (int i = 0; i < 120; i++)
             {
-                byte[] data = CarSystem.Master.RF.Settings.HSI_Mapping(DataDir.Read, i);
+                byte[] data = CarSystem.Master.RF.Settings.HSI_Mapping(DataDir.Get, i);
                 if (data != null)
                 {
                     ulong mapVal = 0;
@@ -244,7 +244,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
             }
             // The mode is the first byte of the reply; with no reply it stays as it was. A value
             // with no matching combo entry falls back to entry 0.
-            hsiMode = CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Read, 0)?[0] ?? hsiMode;
+            hsiMode = CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Get, 0)?[0] ?? hsiMode;
             Dispatcher.Invoke(() =>
             {
                 cbMode.SelectedIndex = hsiMode >= cbMode.Items.Count ? 0 : hsiMode;
@@ -347,7 +347,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                         for (int j = 0; j < 4; j++)
                             ids[j] = (ushort)(hsiMapping[i * 4 + j] != null ? hsiMapping[i * 4 + j] : 0);
 
-                        byte[] recv = CarSystem.Master.RF.Settings.HSI_Mapping(DataDir.Write, i, ids);
+                        byte[] recv = CarSystem.Master.RF.Settings.HSI_Mapping(DataDir.Set, i, ids);
 
                         if (recv == null || recv.Length != 8)
                         {
@@ -365,7 +365,7 @@ namespace _Elvovex_Modell__Car_System.MenuItems.Master
                 // Order matters here: the mapping records and mode are written first, then Save
                 // makes the controller persist them, then ReadMapping reloads so the boxes show
                 // what the controller now holds.
-                CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Write, hsiMode);
+                CarSystem.Master.RF.Settings.HSI_Mode(DataDir.Set, hsiMode);
 
                 CarSystem.Master.RF.Settings.Save(IxveTor.Communication.Controller_RF_Settings.Settings.HSI_Mapping);
 
